@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
+using RAPIDWiz.Environment.RapidEnvironment;
 
 namespace PrinoVan
 {

@@ -89,10 +89,9 @@ namespace PrinoVan
       if (execute)
       {
         var execPath = Application.ExecutablePath;
-        var length = execPath.LastIndexOf("\\");
-        var iniPath = execPath.Substring(0, length);
+        var iniPath = Path.GetDirectoryName(execPath);
         // For a version of 5 the file looked for is Config\Settings 5.ini beside the executable.
-        iniPath += "\\Config\\Settings " + RapidEnvironment.Instance.Version + ".ini";
+        iniPath = Path.Combine(iniPath, "Config", "Settings " + RapidEnvironment.Instance.Version + ".ini");
         if (!File.Exists(iniPath))
         {
           MessageBox.Show(
@@ -141,7 +140,7 @@ namespace PrinoVan
           else if (args[i].Equals("/?") || args[i].Equals("/h") || args[i].Equals("/help"))
           {
             MessageBox.Show(
-                    "Command line options:\r\n/mimimized : Starts the application in the system tray (minimized)\r\n/?,/h,/help : Shows this message box.",
+                    "Command line options:\r\n/minimized : Starts the application in the system tray (minimized)\r\n/?,/h,/help : Shows this message box.",
                     "Command line options",
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Asterisk);

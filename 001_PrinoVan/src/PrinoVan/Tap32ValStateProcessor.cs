@@ -1,6 +1,5 @@
-using PrinoVan.EventHandlers;
 using System.Windows.Forms;
-using PrinoVan.ManagedEnums;
+using ManagedEnums;
 
 namespace PrinoVan
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using ManagedEnums = PrinoVan.WSUtils.ManagedEnums;
+using RAPIDWiz.Environment.RapidEnvironment;
 
 
 namespace PrinoVan

@@ -1,4 +1,4 @@
-using PrinoVan.ManagedEnums;
+using ManagedEnums;
 
 namespace PrinoVan
 {

@@ -1,4 +1,3 @@
-using PrinoVan.GUI;
 using System;
 using System.Data;
 using System.Net.Http;

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using PrinoVan;
+using RAPIDWiz.Environment.RapidEnvironment;
+
+namespace RAPIDWiz.Tests
+{
+    /// <summary>
+    /// A station as the RAPID installer leaves it (registry values, the shipped ini file) with the
+    /// wizard's main window open on it.
+    /// </summary>
+    internal sealed class Station : IDisposable
+    {
+        public static readonly string IniFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "Settings 5.ini");
+        private readonly string shippedIni = File.ReadAllText(IniFile);
+
+        public MainForm Form { get; }
+        public Presenter Presenter { get; }
+        public Settings Settings { get; }
+
+        public Station(string type, Action<Settings> configure = null, bool minimized = false)
+        {
+            Register(type);
+            Form = Ui.Show(() => new MainForm(minimized));
+            Presenter = Ui.Field<Presenter>(Form, "presenter");
+            Settings = Presenter.RpdSettings;
+            configure?.Invoke(Settings);
+        }
+
+        public static void Register(string type)
+        {
+            // Flushed at once, so that a wizard started as a process reads the values.
+            if (type == null)
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(RapidEnvironment.RegistryKey, false);
+            }
+            else
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RapidEnvironment.RegistryKey))
+                {
+                    key.SetValue("InstallationType", type);
+                    key.SetValue("Version", "5");
+                    key.Flush();
+                }
+            }
+            RapidEnvironment.CreateFromRegistry();
+        }
+
+        public T Panel<T>(string name) where T : Control
+        {
+            return Ui.Controls<T>(Form).First(c => c.Name == name);
+        }
+
+        public ListView StatusLog
+        {
+            get { return Ui.Field<ListView>(Panel<BottomPanel>("bottomPanel"), "lstStatus"); }
+        }
+
+        public string[] StatusLines()
+        {
+            return Form.Get(() => StatusLog.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + " " + i.SubItems[2].Text).ToArray());
+        }
+
+        /// <summary>
+        /// Clicks a button of the main window and waits until the run it started has ended.
+        /// </summary>
+        public void Run(string button)
+        {
+            Form.Do(() => Ui.Controls<Button>(Form).First(b => b.Text == button).PerformClick());
+            WaitForRunEnd();
+        }
+
+        public void WaitForRunEnd()
+        {
+            Ui.WaitFor(() => !Ui.Field<bool>(Presenter, "bExecuting"), 60000);
+        }
+
+        public void Dispose()
+        {
+            if (Form.IsHandleCreated)
+            {
+                Form.Do(() => Form.Close());
+            }
+            Ui.WaitFor(() => Form.IsDisposed);
+            File.WriteAllText(IniFile, shippedIni);
+        }
+    }
+}

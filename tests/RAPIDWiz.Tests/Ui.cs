@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RAPIDWiz.Tests
+{
+    /// <summary>
+    /// Runs the wizard's code on one long-lived STA thread, as its main thread would (the
+    /// single-instance mutex stays with that thread), and finds and answers its windows.
+    /// </summary>
+    internal static class Ui
+    {
+        private static readonly BlockingCollection<Action> Jobs = new BlockingCollection<Action>();
+
+        static Ui()
+        {
+            // Mono's X input method support crashes now and then in XCreateIC; a test types no text.
+            System.Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
+            var thread = new Thread(() =>
+            {
+                foreach (Action job in Jobs.GetConsumingEnumerable())
+                {
+                    job();
+                }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        /// <summary>
+        /// Starts work on the UI thread (it may run a message loop) and returns at once.
+        /// </summary>
+        public static void Start(Action work)
+        {
+            Jobs.Add(work);
+        }
+
+        /// <summary>
+        /// Starts a message loop with the form that create makes and returns it once it is shown.
+        /// </summary>
+        public static T Show<T>(Func<T> create) where T : Form
+        {
+            T form = null;
+            Start(() =>
+            {
+                form = create();
+                Application.Run(form);
+            });
+            WaitFor(() => form != null && form.IsHandleCreated);
+            return form;
+        }
+
+        public static void Do(this Control control, Action action)
+        {
+            control.Invoke(action);
+        }
+
+        public static T Get<T>(this Control control, Func<T> func)
+        {
+            return (T)control.Invoke(func);
+        }
+
+        public static void WaitFor(Func<bool> condition, int milliseconds = 20000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "Timed out waiting");
+                Thread.Sleep(50);
+            }
+        }
+
+        public static Form[] OpenForms()
+        {
+            try
+            {
+                return Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray();
+            }
+            catch (InvalidOperationException)
+            {
+                // A window opened or closed meanwhile
+                return new Form[0];
+            }
+        }
+
+        public static Form FindForm(string caption)
+        {
+            return OpenForms().FirstOrDefault(f => f.Text == caption);
+        }
+
+        public static Form WaitForForm(string caption)
+        {
+            Form form = null;
+            try
+            {
+                WaitFor(() => (form = FindForm(caption)) != null);
+            }
+            catch (Exception)
+            {
+                throw new TimeoutException("No window " + caption + ", open: " + string.Join(", ", OpenForms().Select(f => f.Text)));
+            }
+            return form;
+        }
+
+        /// <summary>
+        /// Clicks the button of the window with the caption and returns the window's message.
+        /// </summary>
+        public static string Answer(string caption, string button)
+        {
+            Form form = WaitForForm(caption);
+            string message = form.Get(() => (Field<string>(form, "msgbox_text") ?? form.Text));
+            form.Do(() => Controls<Button>(form).First(b => b.Text == button).PerformClick());
+            return message;
+        }
+
+        public static T[] Controls<T>(Control parent) where T : Control
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => Controls<T>(c).Concat(c is T t ? new[] { t } : new T[0])).ToArray();
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (field != null)
+                {
+                    return (T)field.GetValue(owner);
+                }
+            }
+            return default(T);
+        }
+
+        public static object Call(object owner, string method, params object[] args)
+        {
+            return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
+        }
+    }
+}
