@@ -11,15 +11,6 @@ namespace RAPIDWiz.Tests
 {
     public class MainWindowTests
     {
-        /// <summary>
-        /// Clicks a button as a user would; a dialog the click opens stays open.
-        /// </summary>
-        private static void Click(Control parent, string text)
-        {
-            parent.BeginInvoke(new Action(() => Ui.Controls<Button>(parent).First(b => b.Text == text).PerformClick()));
-            parent.Get(() => 0);
-        }
-
         [Fact]
         public void StatusLinesShowTimeComponentAndTextWithErrorsInRed()
         {
@@ -35,15 +26,15 @@ namespace RAPIDWiz.Tests
                 Assert.Equal(Color.FromArgb(255, 51, 51).ToArgb(), rows[1].ForeColor.ToArgb());
                 Assert.NotEqual(rows[1].ForeColor.ToArgb(), rows[0].ForeColor.ToArgb());
 
-                Click(station.Form, "Copy logs");
+                Ui.Click(station.Form, "Copy logs");
                 string copied = station.Form.Get(() => Clipboard.GetText());
                 Assert.Contains("Status log and OpenVPN log messages.", copied);
                 Assert.Contains("Local network".PadRight(20) + "FAILURE: broken", copied);
                 Assert.Contains("vpn line", copied);
 
-                Click(station.Form, "Clear logs");
+                Ui.Click(station.Form, "Clear logs");
                 Assert.Empty(station.StatusLines());
-                Click(station.Form, "Copy logs");
+                Ui.Click(station.Form, "Copy logs", true);
                 Assert.Contains("The log lists are empty", Ui.Answer("Empty lists", "OK"));
             }
         }
@@ -58,10 +49,10 @@ namespace RAPIDWiz.Tests
                 station.Presenter.NewStatusMessage(RpdCommandType.IPC_XP, MessageType.Info, CommandSet.Network, "saved line");
                 foreach (string answer in new[] { null, "Yes", "No" })
                 {
-                    Click(station.Form, "Save logs");
+                    Ui.Click(station.Form, "Save logs", true);
                     Form dialog = Ui.WaitForForm("Save status and OpenVPN log messages");
                     dialog.Do(() => Ui.Controls<ComboBox>(dialog).First(c => c.Enabled && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file);
-                    Click(dialog, "Save");
+                    Ui.Click(dialog, "Save", true);
                     if (answer != null)
                     {
                         Ui.Answer("Existing file", answer);
@@ -111,7 +102,7 @@ namespace RAPIDWiz.Tests
                     Assert.Equal(File.ReadAllText(Path.Combine(Settings.ConfigDirPath, "Help", helpCase.Item3 + ".txt")).Replace("\n", "\r\n"), text);
                     if (helpCase.Item3 == "NewUser")
                     {
-                        Click(page, "Request support");
+                        Ui.Click(page, "Request support");
                         Ui.WaitFor(() => Directory.Exists(outbox) && Directory.GetFiles(outbox).Length == 2);
                         string mail = File.ReadAllText(Directory.GetFiles(outbox).Single(f => !f.EndsWith("-log.txt")));
                         Assert.Contains("To: rapidsupport@helpdesk.example", mail);

@@ -109,6 +109,42 @@ namespace RAPIDWiz.Tests
         }
 
         [Theory]
+        [InlineData(typeof(StopTeamViewerCommandStateProcessor), RpdCommandResult.ServiceNotFound, RpdCommandResult.Ok, false, false, "WRN: TeamViewer service not found")]
+        [InlineData(typeof(StopTeamViewerCommandStateProcessor), RpdCommandResult.SuccessStateAlreadyLoaded, RpdCommandResult.Ok, false, false, "INF: TeamViewer service already stopped.")]
+        [InlineData(typeof(StopTeamViewerCommandStateProcessor), RpdCommandResult.TEAMVIEWERERROR, RpdCommandResult.Ok, false, false, "RESULT: Stopped TeamViewer")]
+        [InlineData(typeof(VerifyOutboundPortRedirectionsStateProcessor), RpdCommandResult.Warning, RpdCommandResult.Warning, true, false, "FAILURE: At least one of redirection destinations")]
+        [InlineData(typeof(VerifyOutboundPortRedirectionsStateProcessor), RpdCommandResult.Canceled, RpdCommandResult.Canceled, true, false, "FAILURE: No redirections are available")]
+        [InlineData(typeof(VerifyOutboundPortRedirectionsStateProcessor), RpdCommandResult.OPENVPNERROR, RpdCommandResult.OPENVPNERROR, true, false, "FAILURE: At least one of outbound redirection ports")]
+        [InlineData(typeof(VerifyOutboundPortRedirectionsStateProcessor), RpdCommandResult.Ok, RpdCommandResult.Ok, false, false, "SUCCESS: All outbound redirection ports")]
+        [InlineData(typeof(VerifyOutboundVpnPortStateProcessor), RpdCommandResult.OPENVPNERROR, RpdCommandResult.OPENVPNERROR, false, true, "Finished verification of open outbound VPN port")]
+        [InlineData(typeof(VerifyOutboundVpnPortStateProcessor), RpdCommandResult.Ok, RpdCommandResult.Ok, false, false, "Finished verification of open outbound VPN port")]
+        [InlineData(typeof(StartUltraVncViewerStateProcessor), RpdCommandResult.TeamViewerStartFailure, RpdCommandResult.TeamViewerStartFailure, true, false, "FAILURE: The TeamViewer application was started")]
+        [InlineData(typeof(StartUltraVncViewerStateProcessor), RpdCommandResult.TeamViewerNotInstalled, RpdCommandResult.TeamViewerNotInstalled, true, false, "FAILURE: The TeamViewer application could not be started")]
+        [InlineData(typeof(StartUltraVncViewerStateProcessor), RpdCommandResult.TeamViewerStartEmptyPassword, RpdCommandResult.TeamViewerStartEmptyPassword, true, false, "because an empty password was supplied")]
+        [InlineData(typeof(StartUltraVncViewerStateProcessor), RpdCommandResult.TeamViewerAutomationLibraryImportFailure, RpdCommandResult.TeamViewerAutomationLibraryImportFailure, true, false, "because the executable can not be found")]
+        [InlineData(typeof(StartUltraVncViewerStateProcessor), RpdCommandResult.Ok, RpdCommandResult.Ok, false, false, "SUCCESS: The TeamViewer application started successfully")]
+        public void StateProcessorsReportSkipAndStopAsTheirRulesSay(Type processorType, RpdCommandResult result, RpdCommandResult reported, bool skipsSection, bool stopsRun, string message)
+        {
+            CommandManager manager = NewManager(new List<string>());
+            var settings = new Settings();
+            manager.AddCommand(RpdCommandType.IPC_VISTA7, new CommandStateProcessor(manager, settings, CommandSet.OpenVpn, "step"));
+            manager.AddCommandSectionEnd();
+            manager.AddCommand(RpdCommandType.PFWDRINST, new CommandStateProcessor(manager, settings, CommandSet.PortForwarder, "step"));
+            var processor = (StateProcessorBase)Activator.CreateInstance(processorType, manager, settings);
+            var messages = new List<string>();
+            var results = new List<RpdCommandResult>();
+            processor.CommandMessageEv += (t, messageType, set, text) => messages.Add(text);
+            processor.CommandResultEv += (t, r) => results.Add(r);
+
+            processor.HandleCommandFinished(RpdCommandType.CONFIG_PORT_FORWARDER, result);
+
+            Assert.Equal(new[] { (int)reported }, results.Select(r => (int)r));
+            Assert.Equal(skipsSection ? 1 : 2, manager.GetCommandCount());
+            Assert.Equal(stopsRun, manager.Canceled);
+            Assert.Contains(messages, m => m.Contains(message));
+        }
+
+        [Theory]
         [InlineData("Asia/Kolkata", "(UTC +5:30)")]
         [InlineData("America/St_Johns", "(UTC -3:30)")]
         [InlineData("Etc/UTC", "(UTC 0:00)")]

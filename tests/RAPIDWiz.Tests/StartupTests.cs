@@ -70,19 +70,31 @@ namespace RAPIDWiz.Tests
         }
 
         [Theory]
-        [InlineData("Viewer", "1")]
-        [InlineData("Server", "0")]
-        public void StartupOpensTheStationsPanel(string type, string engineerPanels)
+        [InlineData("Viewer", true)]
+        [InlineData("Server", false)]
+        public void StartupOpensTheStationsPanel(string type, bool engineerPanel)
         {
             Station.Register(type);
             using (Process wizard = StartWizard(""))
             {
-                WaitForWindow("RAPID Connection Wizard");
-                string openVpnRows = Xdotool("search --onlyvisible --name \"OpenVPN to RAPID server\"");
-                string teamViewerRows = Xdotool("search --onlyvisible --name TeamViewer");
-                wizard.Kill();
-                Assert.Equal(engineerPanels, openVpnRows.Length > 0 ? "1" : "0");
-                Assert.NotEmpty(teamViewerRows);
+                try
+                {
+                    WaitForWindow("RAPID Connection Wizard");
+                    WaitForWindow("     TeamViewer");
+                    if (engineerPanel)
+                    {
+                        WaitForWindow("     OpenVPN to RAPID server");
+                    }
+                    else
+                    {
+                        System.Threading.Thread.Sleep(1000);
+                        Assert.Empty(Xdotool("search --onlyvisible --name \"OpenVPN to RAPID server\""));
+                    }
+                }
+                finally
+                {
+                    wizard.Kill();
+                }
             }
         }
     }

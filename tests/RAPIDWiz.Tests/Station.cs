@@ -64,15 +64,6 @@ namespace RAPIDWiz.Tests
             return Form.Get(() => StatusLog.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + " " + i.SubItems[2].Text).ToArray());
         }
 
-        /// <summary>
-        /// Clicks a button of the main window and waits until the run it started has ended.
-        /// </summary>
-        public void Run(string button)
-        {
-            Form.Do(() => Ui.Controls<Button>(Form).First(b => b.Text == button).PerformClick());
-            WaitForRunEnd();
-        }
-
         public void WaitForRunEnd()
         {
             Ui.WaitFor(() => !Ui.Field<bool>(Presenter, "bExecuting"), 60000);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -11,34 +10,15 @@ using Xunit;
 namespace RAPIDWiz.Tests
 {
     /// <summary>
-    /// Runs the wizard's code on one long-lived STA thread, as its main thread would (the
-    /// single-instance mutex stays with that thread), and finds and answers its windows.
+    /// Runs each window of the wizard on its own STA thread, as the program's main thread, and
+    /// finds and answers its windows.
     /// </summary>
     internal static class Ui
     {
-        private static readonly BlockingCollection<Action> Jobs = new BlockingCollection<Action>();
-
         static Ui()
         {
             // Mono's X input method support crashes now and then in XCreateIC; a test types no text.
             System.Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
-            var thread = new Thread(() =>
-            {
-                foreach (Action job in Jobs.GetConsumingEnumerable())
-                {
-                    job();
-                }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-        }
-
-        /// <summary>
-        /// Starts work on the UI thread (it may run a message loop) and returns at once.
-        /// </summary>
-        public static void Start(Action work)
-        {
-            Jobs.Add(work);
         }
 
         /// <summary>
@@ -47,13 +27,31 @@ namespace RAPIDWiz.Tests
         public static T Show<T>(Func<T> create) where T : Form
         {
             T form = null;
-            Start(() =>
+            var thread = new Thread(() =>
             {
                 form = create();
                 Application.Run(form);
-            });
-            WaitFor(() => form != null && form.IsHandleCreated);
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            WaitFor(() => form != null && form.IsHandleCreated && form.Visible);
             return form;
+        }
+
+        /// <summary>
+        /// Clicks the button as a user would and waits until the click is handled, unless the
+        /// click opens a dialog.
+        /// </summary>
+        public static void Click(Control parent, string text, bool opensDialog = false)
+        {
+            Button button = Controls<Button>(parent).First(b => b.Text == text);
+            var handled = new ManualResetEvent(false);
+            button.BeginInvoke(new Action(() =>
+            {
+                button.PerformClick();
+                handled.Set();
+            }));
+            Assert.True(opensDialog || handled.WaitOne(20000), "Click not handled: " + text);
         }
 
         public static void Do(this Control control, Action action)

@@ -65,6 +65,9 @@ namespace PrinoVan
 
             timerPanel.InitializeComponent(presenter, settings);
             timerPanel.TimerChangedEv += (sender, e) => timerPanel.Text = e.TimeLeft;
+            // Under Mono, Invoke on a control without a window handle runs on the calling thread, so
+            // the hidden countdown gets its handle here, on the window's thread.
+            _ = timerPanel.Handle;
 
             presenter.RegisterView(this);
             lblStation.Text = "Station: " + RapidEnvironment.Instance.Type;
