@@ -20,39 +20,13 @@ namespace RAPIDWiz.Tests
     /// </summary>
     public class ConnectTests
     {
-        private static readonly int Green = Color.FromArgb(0, 170, 0).ToArgb();
-        private static readonly int Red = Color.FromArgb(220, 0, 0).ToArgb();
-
-        private static int Light(Station station, string name)
-        {
-            Panel lamp = Ui.Field<Panel>(station.Panel<ResultSignPanelLeft>(name), "pnlLight");
-            return station.Form.Get(() => ((Bitmap)lamp.BackgroundImage).GetPixel(0, 0).ToArgb());
-        }
-
-        private static string Text(Station station, string label)
-        {
-            return station.Form.Get(() => station.Panel<Control>(label).Text);
-        }
-
-        private static TcpListener VpnServer()
-        {
-            var server = new TcpListener(IPAddress.Loopback, 0);
-            server.Start();
-            return server;
-        }
-
-        private static Process TeamViewer()
-        {
-            return (Process)typeof(MainForm).Assembly.GetType("PrinoVan.RpdCommand").GetField("teamViewer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        }
-
         [Theory]
         [InlineData(true, "OK")]
         [InlineData(false, "OK")]
         [InlineData(true, "Cancel")]
         public void ConnectOnAViewerAsksForTheCredentialsAndConnectsToTheVpnServer(bool listening, string answer)
         {
-            TcpListener vpn = VpnServer();
+            TcpListener vpn = Station.VpnServer();
             int port = ((IPEndPoint)vpn.LocalEndpoint).Port;
             if (!listening)
             {
@@ -90,16 +64,16 @@ namespace RAPIDWiz.Tests
                     Assert.Contains("OpenVPN Finished connecting to the RAPID server with OpenVPN", lines);
                     Assert.Contains("Initialization Sequence Completed", openVpnLog);
                     Assert.InRange(states.IndexOf(VpnConnectionState.Connecting), 0, states.IndexOf(VpnConnectionState.Connected));
-                    Assert.Equal("Connected", Text(station, "lblVpnState"));
-                    Assert.Equal("127.0.0.1", Text(station, "lblIPAddress"));
-                    Assert.All(new[] { "pnlResultLightNetwork", "pnlResultLightOpenVpn", "pnlResultLightUVncEngineerPC" }, l => Assert.Equal(Green, Light(station, l)));
-                    Assert.Matches(@"^00:59:5\d$", Text(station, "timerPanel"));
+                    Assert.Equal("Connected", station.Text("lblVpnState"));
+                    Assert.Equal("127.0.0.1", station.Text("lblIPAddress"));
+                    Assert.All(new[] { "pnlResultLightNetwork", "pnlResultLightOpenVpn", "pnlResultLightUVncEngineerPC" }, l => Assert.Equal(Station.Green, station.Light(l)));
+                    Assert.Matches(@"^00:59:5\d$", station.Text("timerPanel"));
                 }
                 else
                 {
-                    Assert.Equal(Red, Light(station, "pnlResultLightOpenVpn"));
+                    Assert.Equal(Station.Red, station.Light("pnlResultLightOpenVpn"));
                     Assert.Contains("OpenVPN FAILURE: The OpenVPN connection could not be established", lines);
-                    Assert.Equal("Disconnected", Text(station, "lblVpnState"));
+                    Assert.Equal("Disconnected", station.Text("lblVpnState"));
                     Assert.Contains("OpenVPN Finished verification of open outbound VPN port " + port, lines);
                     Assert.DoesNotContain("TeamViewer Start TeamViewer", lines);
                 }
@@ -116,13 +90,14 @@ namespace RAPIDWiz.Tests
             {
                 Ui.Click(station.Form, "Connect");
                 station.WaitForRunEnd();
-                Process teamViewer = TeamViewer();
+                Ui.Answer("Result", "OK");
+                Process teamViewer = Station.TeamViewer();
                 Assert.False(teamViewer.HasExited);
                 Assert.True(ProcessTracker.Instance.IsBusyTracking());
 
                 teamViewer.Kill();
                 Ui.WaitFor(() => station.StatusLines().Any(l => l.StartsWith("TeamViewer A monitored TeamViewer process has exited with exit code")));
-                Ui.WaitFor(() => Light(station, "pnlResultLightUVnc") == Red);
+                Ui.WaitFor(() => station.Light("pnlResultLightUVnc") == Station.Red);
             }
         }
 
@@ -162,27 +137,18 @@ namespace RAPIDWiz.Tests
         [InlineData(true, "secret")]
         public void DisconnectClosesTheVpnAndTeamViewerAndForgetsAPasswordNotStored(bool store, string password)
         {
-            TcpListener vpn = VpnServer();
-            using (var station = new Station("Viewer", s =>
+            TcpListener vpn = Station.VpnServer();
+            using (Station station = Station.ConnectedViewer(vpn, s => s.StoreSessionPassword = store))
             {
-                s.OpenVPNServerPort = ((IPEndPoint)vpn.LocalEndpoint).Port;
-                s.TapProblemFixOption = Options.Reinstall;
-                s.UserName = "engineer";
-                s.Password = "secret";
-                s.StoreSessionPassword = store;
-            }))
-            {
-                Ui.Click(station.Form, "Connect");
-                station.WaitForRunEnd();
-                Process teamViewer = TeamViewer();
-                Assert.Equal("127.0.0.1", Text(station, "lblIPAddress"));
+                Process teamViewer = Station.TeamViewer();
+                Assert.Equal("127.0.0.1", station.Text("lblIPAddress"));
 
                 station.Settings.Password = "secret";
                 Ui.Click(station.Form, "Disconnect");
                 station.WaitForRunEnd();
 
-                Assert.Equal("Disconnected", Text(station, "lblVpnState"));
-                Assert.Equal("", Text(station, "lblIPAddress"));
+                Assert.Equal("Disconnected", station.Text("lblVpnState"));
+                Assert.Equal("", station.Text("lblIPAddress"));
                 Assert.False(station.Form.Get(() => station.Panel<TimerPanel>("timerPanel").Visible));
                 Assert.True(teamViewer.HasExited);
                 Assert.Equal(password, station.Settings.Password);
@@ -238,6 +204,7 @@ namespace RAPIDWiz.Tests
                 {
                     Ui.Click(station.Form, "Connect");
                     station.WaitForRunEnd();
+                    Ui.Answer("Result", "OK");
                     string[] lines = station.StatusLines();
                     Assert.Contains("TeamViewer (Sup. PC) Start verification of inbound TeamViewer port 5938", lines);
                     Assert.Contains("TeamViewer (Micr. PC) Start configuration of the microscope PC", lines);

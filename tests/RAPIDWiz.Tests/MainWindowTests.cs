@@ -129,10 +129,9 @@ namespace RAPIDWiz.Tests
             {
                 station.Presenter.TestCommandSubSet(CommandSet.UltraVncViewer);
                 station.WaitForRunEnd();
-                var light = station.Panel<ResultSignPanelTeamViewer>("pnlResultLightUVncEngineerPC");
                 var retry = station.Panel<ResultSignPanelRight>("pnlResultActionUVncEngineerPC");
-                Panel lamp = Ui.Field<Panel>(light, "pnlLight");
-                Assert.Equal(Color.FromArgb(0, 170, 0).ToArgb(), station.Form.Get(() => ((Bitmap)lamp.BackgroundImage).GetPixel(0, 0).ToArgb()));
+                Panel lamp = Ui.Field<Panel>(station.Panel<ResultSignPanelTeamViewer>("pnlResultLightUVncEngineerPC"), "pnlLight");
+                Assert.Equal(Station.Green, station.Light("pnlResultLightUVncEngineerPC"));
                 station.Form.Do(() => Ui.Call(station.Form.Controls["bottomPanel"], "BtnClearLogsClick", null, null));
 
                 int dim = station.Form.Get(() =>

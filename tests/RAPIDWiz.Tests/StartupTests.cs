@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace RAPIDWiz.Tests
@@ -22,11 +23,20 @@ namespace RAPIDWiz.Tests
             }
         }
 
-        private static string WaitForWindow(string name)
+        private static string[] Windows(string name)
         {
-            string window = "";
-            Ui.WaitFor(() => (window = Xdotool("search --onlyvisible --name \"^" + name + "$\"")).Length > 0);
-            return window.Split('\n')[0];
+            return Xdotool("search --onlyvisible --name \"" + name + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>
+        /// Waits for a window of that name that was not there before; windows of the tests' own
+        /// wizard windows may still be about.
+        /// </summary>
+        private static string WaitForNewWindow(string name, string[] before)
+        {
+            string window = null;
+            Ui.WaitFor(() => (window = Windows(name).Except(before).FirstOrDefault()) != null);
+            return window;
         }
 
         private static Process StartWizard(string arguments)
@@ -47,12 +57,13 @@ namespace RAPIDWiz.Tests
             {
                 File.Move(Station.IniFile, moved);
             }
+            string[] okButtons = Windows("^OK$");
             using (Process wizard = StartWizard(arguments))
             {
                 try
                 {
-                    WaitForWindow(caption);
-                    Xdotool("mousemove --window " + WaitForWindow("OK") + " 5 5 click 1");
+                    WaitForNewWindow("^" + caption + "$", new string[0]);
+                    Xdotool("mousemove --window " + WaitForNewWindow("^OK$", okButtons) + " 5 5 click 1");
                     Assert.True(wizard.WaitForExit(10000));
                 }
                 finally
@@ -75,20 +86,23 @@ namespace RAPIDWiz.Tests
         public void StartupOpensTheStationsPanel(string type, bool engineerPanel)
         {
             Station.Register(type);
+            string[] windows = Windows("^RAPID Connection Wizard$");
+            string[] rows = Windows("TeamViewer$");
+            string[] openVpnRows = Windows("OpenVPN to RAPID server$");
             using (Process wizard = StartWizard(""))
             {
                 try
                 {
-                    WaitForWindow("RAPID Connection Wizard");
-                    WaitForWindow("     TeamViewer");
+                    WaitForNewWindow("^RAPID Connection Wizard$", windows);
+                    WaitForNewWindow("TeamViewer$", rows);
                     if (engineerPanel)
                     {
-                        WaitForWindow("     OpenVPN to RAPID server");
+                        WaitForNewWindow("OpenVPN to RAPID server$", openVpnRows);
                     }
                     else
                     {
                         System.Threading.Thread.Sleep(1000);
-                        Assert.Empty(Xdotool("search --onlyvisible --name \"OpenVPN to RAPID server\""));
+                        Assert.Empty(Windows("OpenVPN to RAPID server$").Except(openVpnRows));
                     }
                 }
                 finally

@@ -1,6 +1,11 @@
 using System;
+using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using PrinoVan;
@@ -30,6 +35,24 @@ namespace RAPIDWiz.Tests
             configure?.Invoke(Settings);
         }
 
+        /// <summary>
+        /// A Viewer whose Connect has run against the VPN server, with the credentials given.
+        /// </summary>
+        public static Station ConnectedViewer(TcpListener vpnServer, Action<Settings> configure = null)
+        {
+            var station = new Station("Viewer", s =>
+            {
+                s.OpenVPNServerPort = ((IPEndPoint)vpnServer.LocalEndpoint).Port;
+                s.TapProblemFixOption = Options.Reinstall;
+                s.UserName = "engineer";
+                s.Password = "secret";
+                configure?.Invoke(s);
+            });
+            Ui.Click(station.Form, "Connect");
+            station.WaitForRunEnd();
+            return station;
+        }
+
         public static void Register(string type)
         {
             // Flushed at once, so that a wizard started as a process reads the values.
@@ -47,6 +70,38 @@ namespace RAPIDWiz.Tests
                 }
             }
             RapidEnvironment.CreateFromRegistry();
+        }
+
+        public static readonly int Green = Color.FromArgb(0, 170, 0).ToArgb();
+        public static readonly int Red = Color.FromArgb(220, 0, 0).ToArgb();
+
+        public static TcpListener VpnServer()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            return server;
+        }
+
+        /// <summary>
+        /// The TeamViewer process the stand-in command library started last.
+        /// </summary>
+        public static Process TeamViewer()
+        {
+            return (Process)typeof(MainForm).Assembly.GetType("PrinoVan.RpdCommand").GetField("teamViewer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
+        /// <summary>
+        /// The colour of a row's light.
+        /// </summary>
+        public int Light(string name)
+        {
+            Panel lamp = Ui.Field<Panel>(Panel<ResultSignPanelLeft>(name), "pnlLight");
+            return Form.Get(() => ((Bitmap)lamp.BackgroundImage).GetPixel(0, 0).ToArgb());
+        }
+
+        public string Text(string name)
+        {
+            return Form.Get(() => Panel<Control>(name).Text);
         }
 
         public T Panel<T>(string name) where T : Control

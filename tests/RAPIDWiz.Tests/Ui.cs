@@ -27,14 +27,16 @@ namespace RAPIDWiz.Tests
         public static T Show<T>(Func<T> create) where T : Form
         {
             T form = null;
+            var shown = new ManualResetEvent(false);
             var thread = new Thread(() =>
             {
                 form = create();
+                form.Shown += (sender, e) => shown.Set();
                 Application.Run(form);
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            WaitFor(() => form != null && form.IsHandleCreated && form.Visible);
+            Assert.True(shown.WaitOne(20000), "Window not shown");
             return form;
         }
 

@@ -11,7 +11,8 @@ namespace PrinoVan
     /// <summary>
     /// The wizard's window: the status panel of this station, the VPN state, the Connect,
     /// Disconnect and Cancel buttons, the VPN countdown and the logs. It creates the settings,
-    /// model and presenter and joins the command manager's events to the presenter.
+    /// model and presenter and joins the command manager's events to the presenter. Started
+    /// minimized it waits in the system tray; closing it disconnects what the wizard opened.
     /// </summary>
     public class MainForm : Form, IView
     {
@@ -20,6 +21,10 @@ namespace PrinoVan
         private readonly Presenter presenter;
         private readonly UserControl statusPanel;
         private readonly BottomPanel bottomPanel;
+        private bool bStartMinimized;
+        private bool bConnectRun;
+        private bool bErrorInRun;
+        private WaitForm waitForm;
 
         private Panel pnlHeader;
         private UserControl statusPanelTemplate;
@@ -33,10 +38,15 @@ namespace PrinoVan
         private Button btnDisconnect;
         private Button btnCancel;
         private TimerPanel timerPanel;
+        private Button btnLogs;
+        private NotifyIcon notifyIcon;
+        private System.ComponentModel.IContainer components;
 
         public MainForm(bool minimized)
         {
             InitializeComponent();
+            bStartMinimized = minimized;
+            notifyIcon.Icon = Icon;
 
             settings = new Settings();
             model = new Model(settings);
@@ -65,9 +75,6 @@ namespace PrinoVan
 
             timerPanel.InitializeComponent(presenter, settings);
             timerPanel.TimerChangedEv += (sender, e) => timerPanel.Text = e.TimeLeft;
-            // Under Mono, Invoke on a control without a window handle runs on the calling thread, so
-            // the hidden countdown gets its handle here, on the window's thread.
-            _ = timerPanel.Handle;
 
             presenter.RegisterView(this);
             lblStation.Text = "Station: " + RapidEnvironment.Instance.Type;
@@ -102,8 +109,47 @@ namespace PrinoVan
             {
                 SolutionForm.SupportRequestEv -= bottomPanel.MailEventHandler;
                 presenter.UnregisterView(this);
+                components.Dispose();
             }
             base.Dispose(disposing);
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            // Under Mono, Invoke on a control without a window handle runs on the calling thread, so
+            // the hidden countdown gets its handle here, on the window's thread.
+            _ = timerPanel.Handle;
+            base.OnShown(e);
+            if (bStartMinimized)
+            {
+                bStartMinimized = false;
+                Hide();
+            }
+        }
+
+        /// <summary>
+        /// A second instance of the wizard broadcasts WM_SHOW_APPLICATION to bring this one forward.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == Native.WM_SHOW_APPLICATION)
+            {
+                ShowFromTray();
+            }
+            base.WndProc(ref m);
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            presenter.DisconnectOnExit();
+            base.OnFormClosing(e);
+        }
+
+        private void ShowFromTray()
+        {
+            Show();
+            WindowState = FormWindowState.Normal;
+            Activate();
         }
 
         #region IView
@@ -114,12 +160,42 @@ namespace PrinoVan
 
         public void CommandExecutionStartedEvent(object obj, CommandStartedEventArgs e)
         {
-            this.InvokeIfRequired(form => EnableButtons(false));
+            bErrorInRun = false;
+            this.InvokeIfRequired(form =>
+            {
+                EnableButtons(false);
+                if (e.ShowWaitForm)
+                {
+                    waitForm = new WaitForm();
+                    waitForm.Show(this);
+                }
+            });
         }
 
+        /// <summary>
+        /// After a Connect without an error, a station that is reached by TeamViewer says that it
+        /// can now be reached. The dialog is shown after this event, so the run ends first.
+        /// </summary>
         public void CommandExecutionCompletedEvent(object obj, EventArgs e)
         {
-            this.InvokeIfRequired(form => EnableButtons(true));
+            this.InvokeIfRequired(form =>
+            {
+                EnableButtons(true);
+                waitForm?.Close();
+                waitForm = null;
+                InstallationType type = RapidEnvironment.Instance.Type;
+                if (bConnectRun && !bErrorInRun && (type == InstallationType.Server || type == InstallationType.Microscope || type == InstallationType.Supervisor))
+                {
+                    BeginInvoke(new Action(() =>
+                    {
+                        using (var resultForm = new ResultFormTestOK(settings))
+                        {
+                            resultForm.ShowDialog(this);
+                        }
+                    }));
+                }
+                bConnectRun = false;
+            });
         }
 
         public void ConnectionStateVpnChanged(object obj, VpnConnectionChangedEventArgs e)
@@ -158,6 +234,7 @@ namespace PrinoVan
 
         public void CommandExecutionError(object obj, CommandResultEventArgs e)
         {
+            bErrorInRun = true;
         }
 
         public void CommandExecutionWarning(object obj, CommandResultEventArgs e)
@@ -183,6 +260,7 @@ namespace PrinoVan
 
         private void BtnConnectClick(object sender, EventArgs e)
         {
+            bConnectRun = true;
             presenter.FullExecute();
         }
 
@@ -196,8 +274,33 @@ namespace PrinoVan
             presenter.CancelCommandExecution();
         }
 
+        /// <summary>
+        /// Hides or shows the logs; the window shrinks or grows by their height.
+        /// </summary>
+        private void BtnLogsClick(object sender, EventArgs e)
+        {
+            bool show = !bottomPanel.Visible;
+            bottomPanel.Visible = show;
+            if (show)
+            {
+                this.IncreaseHeightBy(bottomPanel.Height);
+            }
+            else
+            {
+                this.ReduceHeightBy(bottomPanel.Height);
+            }
+            btnLogs.Text = show ? "Hide logs" : "Show logs";
+            btnLogs.Image = show ? Resources.AdvancedClose : Resources.AdvanceOpen;
+        }
+
+        private void NotifyIconClick(object sender, EventArgs e)
+        {
+            ShowFromTray();
+        }
+
         private void InitializeComponent()
         {
+            components = new System.ComponentModel.Container();
             pnlHeader = new Panel();
             statusPanelTemplate = new UserControl();
             bottomPanelTemplate = new UserControl();
@@ -210,6 +313,8 @@ namespace PrinoVan
             btnDisconnect = new Button();
             btnCancel = new Button();
             timerPanel = new TimerPanel();
+            btnLogs = new Button();
+            notifyIcon = new NotifyIcon(components);
             SuspendLayout();
             // 
             // pnlHeader
@@ -313,6 +418,26 @@ namespace PrinoVan
             timerPanel.Size = new Size(128, 31);
             timerPanel.TabIndex = 3;
             // 
+            // btnLogs
+            // 
+            btnLogs.FlatAppearance.BorderColor = Color.FromArgb(153, 153, 153);
+            btnLogs.FlatStyle = FlatStyle.Flat;
+            btnLogs.ForeColor = Color.Black;
+            btnLogs.Image = Resources.AdvancedClose;
+            btnLogs.ImageAlign = ContentAlignment.MiddleLeft;
+            btnLogs.Location = new Point(736, 290);
+            btnLogs.Name = "btnLogs";
+            btnLogs.Size = new Size(128, 31);
+            btnLogs.TabIndex = 4;
+            btnLogs.Text = "Hide logs";
+            btnLogs.Click += BtnLogsClick;
+            // 
+            // notifyIcon
+            // 
+            notifyIcon.Text = "RAPID Connection Wizard";
+            notifyIcon.Visible = true;
+            notifyIcon.Click += NotifyIconClick;
+            // 
             // bottomPanelTemplate
             // 
             bottomPanelTemplate.BackColor = Color.FromArgb(237, 237, 237);
@@ -335,6 +460,7 @@ namespace PrinoVan
             Controls.Add(btnDisconnect);
             Controls.Add(btnCancel);
             Controls.Add(timerPanel);
+            Controls.Add(btnLogs);
             Controls.Add(bottomPanelTemplate);
             Font = new Font("Microsoft Sans Serif", 13F, FontStyle.Regular, GraphicsUnit.Pixel, 0);
             ForeColor = Color.FromArgb(85, 87, 89);
