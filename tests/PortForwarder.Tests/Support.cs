@@ -218,6 +218,8 @@ namespace RENDARIO.PortForwarder.Tests {
             if (!this.Gone) {
                 this.Ui(() => { this.m_Form.Close(); return 0; });
             }
+            // The next window's thread starts only after this one has ended its message loop.
+            Net.Until(() => this.Gone, "window closed");
         }
     }
 }

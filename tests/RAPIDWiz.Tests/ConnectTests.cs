@@ -194,7 +194,8 @@ namespace RAPIDWiz.Tests
             destination.Start();
             string lockFile = Path.Combine(folder, "service.lock");
             File.Delete(lockFile);
-            Process.Start("mono-service", "-l:\"" + lockFile + "\" \"" + Path.Combine(folder, "PortForwarder.exe") + "\"").WaitForExit();
+            // The service ends with this process, also when a crashed run would leave it running.
+            Process.Start("setpriv", "--pdeathsig KILL mono-service --no-daemon -l:\"" + lockFile + "\" \"" + Path.Combine(folder, "PortForwarder.exe") + "\"");
             try
             {
                 Ui.WaitFor(() => { try { new TcpClient("127.0.0.1", 15061).Close(); return true; } catch (SocketException) { return false; } });

@@ -53,6 +53,8 @@ namespace RAPIDWiz.Tests
         {
             Station.Register(type);
             string moved = Station.IniFile + ".moved";
+            // Left behind by a crashed run
+            File.Delete(moved);
             if (arguments == "missing ini")
             {
                 File.Move(Station.IniFile, moved);

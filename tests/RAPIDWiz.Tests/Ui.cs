@@ -10,32 +10,51 @@ using Xunit;
 namespace RAPIDWiz.Tests
 {
     /// <summary>
-    /// Runs each window of the wizard on its own STA thread, as the program's main thread, and
-    /// finds and answers its windows.
+    /// Runs the windows of the wizard on one STA thread, as the program's main thread, and finds
+    /// and answers its windows.
     /// </summary>
     internal static class Ui
     {
+        /// <summary>
+        /// A control of the one thread that runs the message loop of every window the tests open.
+        /// Mono's message pump on any thread also handles X events for the windows of the other
+        /// threads, so a second loop of the tests' own would race with it.
+        /// </summary>
+        private static Control uiThread;
+
         static Ui()
         {
             // Mono's X input method support crashes now and then in XCreateIC; a test types no text.
             System.Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
-        }
-
-        /// <summary>
-        /// Starts a message loop with the form that create makes and returns it once it is shown.
-        /// </summary>
-        public static T Show<T>(Func<T> create) where T : Form
-        {
-            T form = null;
-            var shown = new ManualResetEvent(false);
+            // The thread reads no field of this class, which is not initialized until it has started.
+            Control control = null;
+            var started = new ManualResetEvent(false);
             var thread = new Thread(() =>
             {
-                form = create();
-                form.Shown += (sender, e) => shown.Set();
-                Application.Run(form);
+                control = new Control();
+                _ = control.Handle;
+                started.Set();
+                Application.Run();
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
+            started.WaitOne();
+            uiThread = control;
+        }
+
+        /// <summary>
+        /// Shows the form that create makes on the UI thread and returns it once it is shown.
+        /// </summary>
+        public static T Show<T>(Func<T> create) where T : Form
+        {
+            var shown = new ManualResetEvent(false);
+            T form = uiThread.Get(() =>
+            {
+                T created = create();
+                created.Shown += (sender, e) => shown.Set();
+                created.Show();
+                return created;
+            });
             Assert.True(shown.WaitOne(20000), "Window not shown");
             return form;
         }
@@ -56,14 +75,20 @@ namespace RAPIDWiz.Tests
             Assert.True(opensDialog || handled.WaitOne(20000), "Click not handled: " + text);
         }
 
+        /// <summary>
+        /// Runs the action on the control's thread while the UI thread waits, so that the tests
+        /// act on one thread at a time. Mono draws the one text caret of the process from
+        /// whichever thread paints, and a dialog of the command thread frees it when the text of
+        /// its text box changes or the box loses the focus.
+        /// </summary>
         public static void Do(this Control control, Action action)
         {
-            control.Invoke(action);
+            uiThread.Invoke(new Action(() => control.Invoke(action)));
         }
 
         public static T Get<T>(this Control control, Func<T> func)
         {
-            return (T)control.Invoke(func);
+            return (T)uiThread.Invoke(new Func<object>(() => control.Invoke(func)));
         }
 
         public static void WaitFor(Func<bool> condition, int milliseconds = 20000)
@@ -80,7 +105,8 @@ namespace RAPIDWiz.Tests
         {
             try
             {
-                return Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray();
+                // Without a handle a form's Invoke would run on the calling thread.
+                return Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.IsHandleCreated).ToArray();
             }
             catch (InvalidOperationException)
             {
@@ -109,13 +135,19 @@ namespace RAPIDWiz.Tests
         }
 
         /// <summary>
-        /// Clicks the button of the window with the caption and returns the window's message.
+        /// Clicks the button of the window with the caption, as a user does, and returns the
+        /// window's message.
         /// </summary>
         public static string Answer(string caption, string button)
         {
             Form form = WaitForForm(caption);
             string message = form.Get(() => (Field<string>(form, "msgbox_text") ?? form.Text));
-            form.Do(() => Controls<Button>(form).First(b => b.Text == button).PerformClick());
+            form.Do(() =>
+            {
+                Button answer = Controls<Button>(form).First(b => b.Text == button);
+                answer.Focus();
+                answer.PerformClick();
+            });
             return message;
         }
 

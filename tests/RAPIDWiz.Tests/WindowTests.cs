@@ -124,7 +124,7 @@ namespace RAPIDWiz.Tests
                 station.Form.Do(() => station.Form.Hide());
                 station.Form.Do(() => Ui.Call(station.Form, "WndProc", Message.Create(station.Form.Handle, Native.WM_SHOW_APPLICATION, IntPtr.Zero, IntPtr.Zero)));
                 Assert.True(station.Form.Visible);
-                Assert.Equal(FormWindowState.Normal, station.Form.WindowState);
+                Assert.Equal(FormWindowState.Normal, station.Form.Get(() => station.Form.WindowState));
             }
         }
 
