@@ -96,6 +96,9 @@ namespace RAPIDWiz.Tests
                 teamViewer.Kill();
                 Ui.WaitFor(() => station.StatusLines().Any(l => l.StartsWith("TeamViewer A monitored TeamViewer process has exited with exit code")));
                 Ui.WaitFor(() => station.Light("pnlResultLightUVnc") == Station.Red);
+                // A helper that has exited and is gone is not tracked.
+                teamViewer.WaitForExit();
+                Assert.False(ProcessTracker.Instance.AddProcess(teamViewer.Id, RpdCommandType.TEAMVIEWER_CONFIG_SERVER, RpdCommandResult.TEAMVIEWERERROR));
             }
         }
 

@@ -185,6 +185,9 @@ namespace RAPIDWiz.Tests
             string copied = uiThread.Get(() =>
             {
                 var clipboardSaver = new LogSaver();
+                // A session without lines only clears the clipboard.
+                clipboardSaver.OpenClipBoard();
+                clipboardSaver.CloseClipBoard();
                 clipboardSaver.OpenClipBoard();
                 write(clipboardSaver);
                 clipboardSaver.CloseClipBoard();

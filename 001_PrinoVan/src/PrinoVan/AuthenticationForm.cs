@@ -36,8 +36,7 @@ namespace PrinoVan
 
         private void BtnCancelClick(object sender, EventArgs e)
         {
-            // This resets the flag, because an earlier OK that answered No left bClose false.
-            // Without the reset, Cancel could not close the dialog.
+            // Cancel always closes the dialog, whatever an earlier OK left in the flag.
             bClose = true;
         }
 
@@ -103,10 +102,8 @@ namespace PrinoVan
             // Get the screen of the main control.
             Screen screen = Screen.FromHandle(rapidProcess.MainWindowHandle);
 
-            // If GetWindowRect fails, the fallback is the working area's size anchored at (0,0).
-            // That is not the working area's own origin, so on a secondary screen the dialog can
-            // centre on the wrong position.
-            Rectangle clientBounds = new Rectangle(0, 0, screen.WorkingArea.Width, screen.WorkingArea.Height);
+            // If GetWindowRect fails, the fallback is the working area of that screen.
+            Rectangle clientBounds = screen.WorkingArea;
             {
                 // Get the window location and extent of the main control.
                 if (Native.GetWindowRect(rapidProcess.MainWindowHandle, out Native.RECT pRect))
@@ -164,8 +161,10 @@ namespace PrinoVan
         private void AuthenticationFormFormClosing(object sender, FormClosingEventArgs e)
         {
             // This is the only gate on closing, and it covers the OK, Cancel, Escape and title-bar
-            // close paths alike.
+            // close paths alike. A turned-down OK keeps the dialog open once, so a later close by
+            // the title bar still goes through.
             e.Cancel = !bClose;
+            bClose = true;
         }
 
         private void lnkHelpLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

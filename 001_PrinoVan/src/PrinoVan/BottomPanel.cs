@@ -97,9 +97,8 @@ namespace PrinoVan
 					for (int idx = 0; idx < lstStatus.Items.Count; idx++)
 					{
 						ListViewItem item = lstStatus.Items[idx];
-						// Only the first two columns are copied, so for status rows this writes
-						// the time and the component, not the message in SubItems[2].
-						mailBody.Append(string.Format("{0}     {1}", item.SubItems[0].Text, item.SubItems[1].Text));
+						// Status rows have three columns: the time, the component and the message.
+						mailBody.Append(string.Format("{0}     {1}     {2}", item.SubItems[0].Text, item.SubItems[1].Text, item.SubItems[2].Text));
 						mailBody.Append("\r\n");
 					}
 				}

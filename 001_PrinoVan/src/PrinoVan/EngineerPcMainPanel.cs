@@ -70,6 +70,7 @@ namespace PrinoVan
 				if (null != presenter)
 				{
 					presenter.UnregisterView(this);
+					presenter.RpdSettings.ChangedEv -= SettingsChanged;
 				}
 				presenter = value;
 				// All six row panels share this view's presenter.
@@ -79,12 +80,12 @@ namespace PrinoVan
 				pnlResultLightNetwork.Presenter = value;
 				pnlResultLightOpenVpn.Presenter = value;
 				pnlResultLightUVncEngineerPC.Presenter = value;
-				// Builds the command lists now, because the settings event only fires on later
-				// changes.
-				SettingsChanged();
-				presenter.RpdSettings.ChangedEv += SettingsChanged;
 				if (null != presenter)
 				{
+					// Builds the command lists now, because the settings event only fires on later
+					// changes.
+					SettingsChanged();
+					presenter.RpdSettings.ChangedEv += SettingsChanged;
 					presenter.RegisterView(this);
 				}
 			}

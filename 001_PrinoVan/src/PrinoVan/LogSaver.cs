@@ -109,8 +109,12 @@ namespace PrinoVan
         {
             bClipBoardMode = false;
             // The clipboard calls need an STA thread, as on the Windows Forms UI thread.
+            // SetText refuses empty text, so a session without lines only clears the clipboard.
             System.Windows.Forms.Clipboard.Clear();
-            System.Windows.Forms.Clipboard.SetText(clipboardLine, TextDataFormat.UnicodeText);
+            if (clipboardLine.Length > 0)
+            {
+                System.Windows.Forms.Clipboard.SetText(clipboardLine, TextDataFormat.UnicodeText);
+            }
             
         }
 

@@ -87,17 +87,17 @@ namespace PrinoVan
         }
         /// <summary>
         /// Centres the form over the process main window and clamps it into the screen's
-        /// working-area size, measured from 0,0.
+        /// working area.
         /// </summary>
         public void SetLocation()
         {
             if (!this.Visible) return;
             Process current = Process.GetCurrentProcess();
             var screen = Screen.FromHandle(current.MainWindowHandle);
-            // The area and the fallback parent both start at 0,0 with the working-area size, so
-            // with no main window the form centres on that area.
-            var area = new Rectangle(0, 0, screen.WorkingArea.Width, screen.WorkingArea.Height);
-            var parentBound = new Rectangle(0, 0, screen.WorkingArea.Width, screen.WorkingArea.Height);
+            // The fallback parent is the working area too, so with no main window the form
+            // centres on that area.
+            var area = screen.WorkingArea;
+            var parentBound = screen.WorkingArea;
             //Determining form location
             if (Native.GetWindowRect(current.MainWindowHandle, out var pRect))
             {
@@ -114,8 +114,8 @@ namespace PrinoVan
             point.Y = (point.Y - this.Size.Height / 2);
             // The right and bottom limits are applied before the left and top ones, so when the
             // form is larger than the area its top-left corner wins.
-            point.X = (point.X >= area.Right ? area.Right - this.Size.Width : point.X);
-            point.Y = (point.Y >= area.Bottom ? area.Bottom - this.Size.Height : point.Y);
+            point.X = (point.X + this.Size.Width > area.Right ? area.Right - this.Size.Width : point.X);
+            point.Y = (point.Y + this.Size.Height > area.Bottom ? area.Bottom - this.Size.Height : point.Y);
             point.X = (point.X < area.Left ? area.Left : point.X);
             point.Y = (point.Y < area.Top ? area.Top : point.Y);
             this.Location = point;

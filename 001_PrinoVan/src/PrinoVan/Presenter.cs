@@ -402,9 +402,16 @@ namespace PrinoVan
         RpdSettings.Password = "";
       }
 
-      // EndInvoke rethrows any exception from the model here, and in that case bExecuting stays
-      // true and every later run is refused.
-      cmdExecution.EndInvoke(ar);
+      // EndInvoke rethrows any exception from the model here. It is shown as a failure in the
+      // status log, and bExecuting is cleared all the same so that later runs are accepted.
+      try
+      {
+        cmdExecution.EndInvoke(ar);
+      }
+      catch( Exception ex )
+      {
+        NewStatusMessage(default(RpdCommandType), MessageType.Error, CommandSet.ScriptPreAndPost, "FAILURE: " + ex.Message);
+      }
 
       bExecuting = false;
     }

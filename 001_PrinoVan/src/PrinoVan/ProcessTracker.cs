@@ -28,42 +28,56 @@ namespace PrinoVan
 
         public void Clear()
         {
-            foreach (var process in m_ProcessList)
+            lock (m_ProcessList)
             {
-                process.process.Exited -= HandleProcessExit;
+                foreach (var process in m_ProcessList)
+                {
+                    process.process.Exited -= HandleProcessExit;
+                }
+                m_ProcessList.Clear();
             }
-            m_ProcessList.Clear();
         }
 
         public bool AddProcess(int processId, ManagedEnums.RpdCommandType type, ManagedEnums.RpdCommandResult result)
         {
             bool isUnique = true;
-            Process p = Process.GetProcessById(processId);
-            if (p != null)
+            Process p = null;
+            try
             {
-                foreach (ProcessTrackInfo processInfo in m_ProcessList)
+                p = Process.GetProcessById(processId);
+            }
+            catch (ArgumentException)
+            {
+                // The process has already exited and is gone.
+            }
+            lock (m_ProcessList)
+            {
+                if (p != null)
                 {
-                    if (processInfo.process.Id == processId)
+                    foreach (ProcessTrackInfo processInfo in m_ProcessList)
                     {
-                        isUnique = false;
-                        break;
+                        if (processInfo.process.Id == processId)
+                        {
+                            isUnique = false;
+                            break;
+                        }
                     }
                 }
+                else
+                {
+                    isUnique = false;
+                }
+                if (isUnique && !p.HasExited)
+                {
+                    // Without this, Exited is never raised for the process.
+                    p.EnableRaisingEvents = true;
+                    ProcessTrackInfo pti = new ProcessTrackInfo { process = p, commandType = type, commandResult = result };
+                    m_ProcessList.AddLast(pti);
+                    p.Exited += HandleProcessExit;
+                }
             }
-            else
-            {
-                isUnique = false;
-            }
-            if (isUnique && !p.HasExited)
-            {
-                // Without this, Exited is never raised for the process.
-                p.EnableRaisingEvents = true;
-                ProcessTrackInfo pti = new ProcessTrackInfo { process = p, commandType = type, commandResult = result };
-                m_ProcessList.AddLast(pti);
-                p.Exited += HandleProcessExit;
-            }
-            // False for a process id already in the list. True can still mean nothing was added,
-            // when the process has already exited.
+            // False for a process id already in the list or a process that is gone. True can
+            // still mean nothing was added, when the process has exited but is not gone yet.
             return isUnique;
         }
 
@@ -78,17 +92,20 @@ namespace PrinoVan
             int exitCode = 0;
             Process p = (Process)sender;
             p.Exited -= HandleProcessExit;
-            foreach (ProcessTrackInfo processInfo in m_ProcessList)
+            lock (m_ProcessList)
             {
-                if (processInfo.process.Equals(p))
+                foreach (ProcessTrackInfo processInfo in m_ProcessList)
                 {
-                    type = processInfo.commandType;
-                    result = processInfo.commandResult;
-                    exitCode = p.ExitCode;
-                    // Removing during the foreach is only allowed because the loop breaks straight
-                    // after; continuing would make the enumerator throw.
-                    m_ProcessList.Remove(processInfo);
-                    break;
+                    if (processInfo.process.Equals(p))
+                    {
+                        type = processInfo.commandType;
+                        result = processInfo.commandResult;
+                        exitCode = p.ExitCode;
+                        // Removing during the foreach is only allowed because the loop breaks
+                        // straight after; continuing would make the enumerator throw.
+                        m_ProcessList.Remove(processInfo);
+                        break;
+                    }
                 }
             }
 

@@ -81,11 +81,11 @@ namespace PrinoVan
 
         /// <summary>
         /// The dialog is owned by a topmost mask form so it appears in front of all windows. The
-        /// mask is disposed once the dialog returns, whatever the result.
+        /// dialog and the mask are disposed once the dialog returns, whatever the result.
         /// </summary>
         protected DialogResult RequestUserAuthorizationDialog(bool bUseSettingsPassword)
         {
-            AuthenticationForm authForm = new AuthenticationForm(this.Settings, bUseSettingsPassword);
+            using (AuthenticationForm authForm = new AuthenticationForm(this.Settings, bUseSettingsPassword))
             using (Form maskForm = CreateAndShowTopMostForm())
             {
                 return authForm.ShowDialog(maskForm);
@@ -110,7 +110,7 @@ namespace PrinoVan
                 rect.X = (rect.X < screens[i].Bounds.Left) ? rect.X : screens[i].Bounds.Left;
                 rect.Y = (rect.Y < screens[i].Bounds.Top) ? rect.Y : screens[i].Bounds.Top;
             }
-            maskForm.Location = new System.Drawing.Point(rect.Y - 50, rect.X - 50);
+            maskForm.Location = new System.Drawing.Point(rect.X - 50, rect.Y - 50);
             maskForm.ShowInTaskbar = false;
             maskForm.TopMost = true;
             maskForm.Show();
