@@ -25,6 +25,10 @@ namespace RENDARIO.PortForwarder.Tests {
                             "MessageAddRedirect [15003 localhost 15004]", "MessageUpdateNrConnections [15003 0]"
                         }, Enumerable.Range(0, 4).Select(i => Message.Receive(br).ToString()));
                         Until(() => Listening(15003), "listener on 15003");
+                        using (TcpClient refused = Connect(15003)) {
+                            // Nothing listens at 15004: the client is closed, not left waiting.
+                            Assert.Equal(0, refused.GetStream().Read(new byte[16], 0, 16));
+                        }
                         using (TcpClient client = Connect(15001)) {
                             Assert.Equal("reply to ping", Ask(client, "ping"));
                             // No rule came from the bad line: the next message is the new count.

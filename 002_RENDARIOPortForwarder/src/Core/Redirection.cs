@@ -56,12 +56,18 @@ namespace RENDARIO.PortForwarder.Core {
         }
 
         /// <summary>
-        /// Runs on the listener thread. A failed Connect throws back into TcpServer, which restarts
-        /// the listener; the incoming client is not closed here.
+        /// Runs on the listener thread. A failed Connect closes both clients and throws back into
+        /// TcpServer, which restarts the listener.
         /// </summary>
         private void ClientConnected(TcpClient incoming) {
             TcpClient outgoing = new TcpClient();
-            outgoing.Connect(this.Destination, this.DestinationPort);
+            try {
+                outgoing.Connect(this.Destination, this.DestinationPort);
+            } catch (Exception) {
+                incoming.Close();
+                outgoing.Close();
+                throw;
+            }
             outgoing.NoDelay = true;
             Logger.Log($"Client connected: {incoming.Client.RemoteEndPoint}");
             Connection conn = new Connection(incoming, outgoing, this);

@@ -71,9 +71,9 @@ namespace RENDARIO.PortForwarder.Other {
                         // 120 times.
                         if (!(((now - lastExceptionTime).TotalSeconds < 60) && (lastExceptionMessage == exp.Message))) {
                             Logger.LogException("Error", exp);
+                            lastExceptionTime = now;
+                            lastExceptionMessage = exp.Message;
                         }
-                        lastExceptionTime = now;
-                        lastExceptionMessage = exp.Message;
                         // End of throttled logging code
                         Thread.Sleep(500);
                     }
