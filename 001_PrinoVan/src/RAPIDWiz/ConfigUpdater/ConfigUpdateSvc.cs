@@ -1,32 +1,25 @@
-using log4net;
-using RAPIDWiz.AutoUpdater.Error;
-using log4net.Config;
-using PrinoVan;
-
 namespace RAPIDWiz.ConfigUpdater
 {
     /// <summary>
-    /// Kept internal so only the service in this assembly picks and drives the update source.
+    /// The one configuration update service of the wizard. A disconnect resets it, so the next
+    /// connection starts without the state of an earlier update check; this build runs no update
+    /// check, so there is no state to forget.
     /// </summary>
-    internal interface IUpdateSourceAdapter
+    public class ConfigUpdateSvc
     {
-        Response CheckForUpdate(Request request, Settings settings);
-        void FetchUpdate(Response response, string toPath);
-    }
+        private static readonly ConfigUpdateSvc instance = new ConfigUpdateSvc();
 
-    public interface IConfigUpdateSvc
-    {
-        Response CheckForUpdate(Request request, Settings settings);
+        private ConfigUpdateSvc()
+        {
+        }
 
-        bool IsUpdateAvailable(Response response);
+        public static ConfigUpdateSvc Instance()
+        {
+            return instance;
+        }
 
-        string NewConfigVersion(Response response);
-
-        /// <summary>
-        /// Expected to be checked after FetchUpdate and before the file at filePath is used.
-        /// </summary>
-        bool VerifyIntegrity(Response response, string filePath);
-
-        void FetchUpdate(Response response, string toPath);
+        public void Reset()
+        {
+        }
     }
 }

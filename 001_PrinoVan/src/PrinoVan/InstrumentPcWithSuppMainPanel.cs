@@ -322,7 +322,7 @@ namespace PrinoVan
             this.pnlResultActionUVnc.TabIndex = 10;
 
             // 
-            // InstrumentPCWithSuppMainPanel
+            // InstrumentPcWithSuppMainPanel
             // 
             this.BackColor = Color.FromArgb(237, 237, 237);
             this.Controls.Add(this.label3);
