@@ -22,9 +22,9 @@ namespace RENDARIO.PortForwarder {
         /// </summary>
         internal const int ControlPort = 14900;
 
-        private readonly List<TcpClient> m_MWindows = new List<TcpClient>();
-        private Core.PortForwarder m_MPortForwarder;
-        private TcpServer m_MControlServer;
+        private readonly List<TcpClient> m_Windows = new List<TcpClient>();
+        private Core.PortForwarder m_PortForwarder;
+        private TcpServer m_ControlServer;
 
         internal PortForwarderService() {
             this.ServiceName = Name;
@@ -40,16 +40,16 @@ namespace RENDARIO.PortForwarder {
 
         internal void StartForwarding() {
             Logger.Log("Service starting");
-            this.m_MPortForwarder = new Core.PortForwarder(this.Publish);
-            this.m_MControlServer = new TcpServer(this.WindowConnected, IPAddress.Loopback, ControlPort);
-            this.m_MControlServer.Start();
+            this.m_PortForwarder = new Core.PortForwarder(this.Publish);
+            this.m_ControlServer = new TcpServer(this.WindowConnected, IPAddress.Loopback, ControlPort);
+            this.m_ControlServer.Start();
         }
 
         internal void StopForwarding() {
             Logger.Log("Service stopping");
-            this.m_MControlServer.Stop();
-            lock (this.m_MWindows) {
-                foreach (TcpClient window in this.m_MWindows) {
+            this.m_ControlServer.Stop();
+            lock (this.m_Windows) {
+                foreach (TcpClient window in this.m_Windows) {
                     try {
                         new MessageShutdown().Send(new BinaryWriter(window.GetStream()));
                     } catch (Exception) {
@@ -57,9 +57,9 @@ namespace RENDARIO.PortForwarder {
                     }
                     window.Close();
                 }
-                this.m_MWindows.Clear();
+                this.m_Windows.Clear();
             }
-            this.m_MPortForwarder.Stop();
+            this.m_PortForwarder.Stop();
             Logger.Log("Service stopped");
         }
 
@@ -68,12 +68,12 @@ namespace RENDARIO.PortForwarder {
         /// interleave with the snapshot SendInitial writes.
         /// </summary>
         private void Publish(Message message) {
-            lock (this.m_MWindows) {
-                foreach (TcpClient window in this.m_MWindows.ToArray()) {
+            lock (this.m_Windows) {
+                foreach (TcpClient window in this.m_Windows.ToArray()) {
                     try {
                         message.Send(new BinaryWriter(window.GetStream()));
                     } catch (Exception) {
-                        this.m_MWindows.Remove(window);
+                        this.m_Windows.Remove(window);
                         window.Close();
                     }
                 }
@@ -87,10 +87,10 @@ namespace RENDARIO.PortForwarder {
         /// </summary>
         private void WindowConnected(TcpClient window) {
             Logger.Log($"Window connected: {window.Client.RemoteEndPoint}");
-            lock (this.m_MWindows) {
-                this.m_MWindows.Add(window);
+            lock (this.m_Windows) {
+                this.m_Windows.Add(window);
             }
-            this.m_MPortForwarder.SendInitial(window);
+            this.m_PortForwarder.SendInitial(window);
             new Thread(() => this.ReadWindow(window)) {
                 IsBackground = true, Name = "Control window " + window.Client.RemoteEndPoint
             }.Start();
@@ -103,13 +103,13 @@ namespace RENDARIO.PortForwarder {
                 // An unknown message leaves the stream unreadable, so it ends the connection.
                 while ((message = Message.Receive(br)) != null) {
                     Logger.Log("Received " + message);
-                    message.Handle(this.m_MPortForwarder);
+                    message.Handle(this.m_PortForwarder);
                 }
             } catch (Exception) {
                 // Window closed the connection
             }
-            lock (this.m_MWindows) {
-                this.m_MWindows.Remove(window);
+            lock (this.m_Windows) {
+                this.m_Windows.Remove(window);
             }
             window.Close();
             Logger.Log("Window disconnected");

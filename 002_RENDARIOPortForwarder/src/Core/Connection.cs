@@ -7,9 +7,9 @@ namespace RENDARIO.PortForwarder.Core {
     /// either forwarding direction ends.
     /// </summary>
     internal class Connection {
-        private readonly Redirection m_MRedirection;
-        private bool m_MClosed;
-        private readonly string m_MLogString;
+        private readonly Redirection m_Redirection;
+        private bool m_Closed;
+        private readonly string m_LogString;
         internal TcpClient Incoming { get; }
 
         internal TcpClient Outgoing { get; }
@@ -17,23 +17,23 @@ namespace RENDARIO.PortForwarder.Core {
         internal Connection(TcpClient incoming, TcpClient outgoing, Redirection redirection) {
             this.Incoming = incoming;
             this.Outgoing = outgoing;
-            this.m_MRedirection = redirection;
+            this.m_Redirection = redirection;
             // Endpoint is captured now because RemoteEndPoint cannot be read after the socket is
             // closed.
-            this.m_MLogString = $"Connection from {incoming.Client.RemoteEndPoint}";
+            this.m_LogString = $"Connection from {incoming.Client.RemoteEndPoint}";
         }
 
         internal void Close() {
             // Both forwarding threads call Close when they end; the lock and flag make only the
             // first call close the sockets and report to the redirection once.
             lock (this) {
-                if (!this.m_MClosed) {
-                    Logger.Log(this.m_MLogString + " closed");
-                    this.m_MClosed = true;
+                if (!this.m_Closed) {
+                    Logger.Log(this.m_LogString + " closed");
+                    this.m_Closed = true;
                     // Don't close-with-timeout, else you can run into a limit where no new connections can be made until the timeouts expire
                     Close(this.Incoming);
                     Close(this.Outgoing);
-                    this.m_MRedirection.ConnectionClosed(this);
+                    this.m_Redirection.ConnectionClosed(this);
                 }
             }
         }

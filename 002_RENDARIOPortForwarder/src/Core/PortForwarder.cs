@@ -11,11 +11,11 @@ namespace RENDARIO.PortForwarder.Core {
     /// the callback.
     /// </summary>
     internal class PortForwarder {
-        private readonly Action<Message> m_MPublish;
+        private readonly Action<Message> m_Publish;
         /// <summary>
         /// Rule file sits next to the executable, named after it with ".conf" appended.
         /// </summary>
-        private readonly string m_MRedirectionFileName = Assembly.GetExecutingAssembly().Location + ".conf";
+        private readonly string m_RedirectionFileName = Assembly.GetExecutingAssembly().Location + ".conf";
         private class RedirectionAdmin {
             internal Redirection Redirection { get; }
             internal int NrConnections { get; set; }
@@ -25,10 +25,10 @@ namespace RENDARIO.PortForwarder.Core {
             }
         }
 
-        private readonly Dictionary<int, RedirectionAdmin> m_MRedirections = new Dictionary<int, RedirectionAdmin>();
+        private readonly Dictionary<int, RedirectionAdmin> m_Redirections = new Dictionary<int, RedirectionAdmin>();
 
         internal PortForwarder(Action<Message> publish) {
-            this.m_MPublish = publish;
+            this.m_Publish = publish;
             this.LoadRedirections();
         }
 
@@ -37,7 +37,7 @@ namespace RENDARIO.PortForwarder.Core {
             try {
                 // OpenOrCreate creates an empty file on first run, so a missing file yields no
                 // rules instead of an error.
-                using (FileStream fs = new FileStream(this.m_MRedirectionFileName, FileMode.OpenOrCreate, FileAccess.Read)) {
+                using (FileStream fs = new FileStream(this.m_RedirectionFileName, FileMode.OpenOrCreate, FileAccess.Read)) {
                     if (fs.CanRead) {
                         using (StreamReader sr = new StreamReader(fs)) {
                             while (!sr.EndOfStream) {
@@ -72,10 +72,10 @@ namespace RENDARIO.PortForwarder.Core {
             try {
                 // FileMode.Create truncates the file, so it is fully rewritten from the dictionary
                 // on every save.
-                using (FileStream fs = new FileStream(this.m_MRedirectionFileName, FileMode.Create, FileAccess.ReadWrite)) {
+                using (FileStream fs = new FileStream(this.m_RedirectionFileName, FileMode.Create, FileAccess.ReadWrite)) {
                     if (fs.CanWrite) {
                         using (StreamWriter sw = new StreamWriter(fs)) {
-                            foreach (RedirectionAdmin redirAdmin in this.m_MRedirections.Values) {
+                            foreach (RedirectionAdmin redirAdmin in this.m_Redirections.Values) {
                                 Redirection r = redirAdmin.Redirection;
                                 sw.WriteLine($"{r.LocalPort} {r.Destination} {r.DestinationPort}");
                             }
@@ -97,8 +97,8 @@ namespace RENDARIO.PortForwarder.Core {
             
             // The lock keeps rules from changing while the snapshot is written, so the window gets
             // no half-applied change before live updates start.
-            lock(this.m_MRedirections) {
-                foreach (RedirectionAdmin redirAdmin in this.m_MRedirections.Values) {
+            lock(this.m_Redirections) {
+                foreach (RedirectionAdmin redirAdmin in this.m_Redirections.Values) {
                     Redirection r = redirAdmin.Redirection;
                     new MessageAddRedirect(r.LocalPort, r.Destination, r.DestinationPort).Send(bw);
                     new MessageUpdateNrConnections(r.LocalPort, redirAdmin.NrConnections).Send(bw);
@@ -107,13 +107,13 @@ namespace RENDARIO.PortForwarder.Core {
         }
 
         internal void Stop() {
-            lock (this.m_MRedirections) {
-                foreach (RedirectionAdmin redirAdmin in this.m_MRedirections.Values) {
+            lock (this.m_Redirections) {
+                foreach (RedirectionAdmin redirAdmin in this.m_Redirections.Values) {
                     redirAdmin.Redirection.Stop();
                 }
                 // Rules are cleared only in memory; the file is untouched so they load again on
                 // the next start.
-                this.m_MRedirections.Clear();
+                this.m_Redirections.Clear();
             }
         }
 
@@ -122,12 +122,12 @@ namespace RENDARIO.PortForwarder.Core {
         /// without publishing.
         /// </summary>
         internal void AddRedirection(int localPort, string destination, int destinationPort, bool saveAfterAdd) {
-            lock (this.m_MRedirections) {
-                if (!this.m_MRedirections.ContainsKey(localPort)) {
+            lock (this.m_Redirections) {
+                if (!this.m_Redirections.ContainsKey(localPort)) {
                     // Constructing a Redirection starts its listener at once, inside this lock.
                     Redirection redirection = new Redirection(localPort, destination, destinationPort, this);
-                    this.m_MRedirections.Add(localPort, new RedirectionAdmin(redirection));
-                    this.m_MPublish(new MessageAddRedirect(localPort, destination, destinationPort));
+                    this.m_Redirections.Add(localPort, new RedirectionAdmin(redirection));
+                    this.m_Publish(new MessageAddRedirect(localPort, destination, destinationPort));
                     if (saveAfterAdd) {
                         this.SaveRedirections();
                     }
@@ -138,13 +138,13 @@ namespace RENDARIO.PortForwarder.Core {
         }
 
         internal void RemoveRedirection(int localPort, bool saveAfterRemoval) {
-            lock (this.m_MRedirections) {
-                if (this.m_MRedirections.ContainsKey(localPort)) {
+            lock (this.m_Redirections) {
+                if (this.m_Redirections.ContainsKey(localPort)) {
                     // Stop waits until the listener thread exits, so this lock is held during that
                     // wait.
-                    this.m_MRedirections[localPort].Redirection.Stop();
-                    this.m_MRedirections.Remove(localPort);
-                    this.m_MPublish(new MessageRemoveRedirect(localPort));
+                    this.m_Redirections[localPort].Redirection.Stop();
+                    this.m_Redirections.Remove(localPort);
+                    this.m_Publish(new MessageRemoveRedirect(localPort));
                 }
                 if (saveAfterRemoval) {
                     this.SaveRedirections();
@@ -164,19 +164,19 @@ namespace RENDARIO.PortForwarder.Core {
         /// connection list first, then rule table.
         /// </summary>
         internal void UpdateNrConnections(int localPort, int amount) {
-            lock (this.m_MRedirections) {
+            lock (this.m_Redirections) {
                 // A count for a port with no rule, such as one just removed, is dropped.
-                if (this.m_MRedirections.ContainsKey(localPort)) {
-                    this.m_MRedirections[localPort].NrConnections = amount;
-                    this.m_MPublish(new MessageUpdateNrConnections(localPort, amount));
+                if (this.m_Redirections.ContainsKey(localPort)) {
+                    this.m_Redirections[localPort].NrConnections = amount;
+                    this.m_Publish(new MessageUpdateNrConnections(localPort, amount));
                 }
             }
         }
 
         internal void CloseAllConnections(int localPort) {
-            lock (this.m_MRedirections) {
-                if (this.m_MRedirections.ContainsKey(localPort)) {
-                    this.m_MRedirections[localPort].Redirection.CloseAllConnections();
+            lock (this.m_Redirections) {
+                if (this.m_Redirections.ContainsKey(localPort)) {
+                    this.m_Redirections[localPort].Redirection.CloseAllConnections();
                 }
             }
         }

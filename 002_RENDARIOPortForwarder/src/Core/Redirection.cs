@@ -12,10 +12,10 @@ namespace RENDARIO.PortForwarder.Core {
     /// Destination:DestinationPort.
     /// </summary>
     internal class Redirection {
-        private readonly PortForwarder m_MPortForwarder;
-        private readonly TcpServer m_MServer;
-        private readonly string m_MLogString;
-        private readonly List<Connection> m_MConnections = new List<Connection>();
+        private readonly PortForwarder m_PortForwarder;
+        private readonly TcpServer m_Server;
+        private readonly string m_LogString;
+        private readonly List<Connection> m_Connections = new List<Connection>();
 
         internal int LocalPort { get; }
         internal string Destination { get; }
@@ -25,7 +25,7 @@ namespace RENDARIO.PortForwarder.Core {
             this.LocalPort = localPort;
             this.Destination = destination;
             this.DestinationPort = destinationPort;
-            this.m_MPortForwarder = portForwarder;
+            this.m_PortForwarder = portForwarder;
             StringBuilder sb = new StringBuilder();
             sb.Append("Redirection ");
             sb.Append(this.LocalPort);
@@ -33,26 +33,26 @@ namespace RENDARIO.PortForwarder.Core {
             sb.Append(this.Destination);
             sb.Append(":");
             sb.Append(this.DestinationPort);
-            this.m_MLogString = sb.ToString();
-            Logger.Log("Created " + this.m_MLogString);
-            this.m_MServer = new TcpServer(ClientConnected, IPAddress.Any, localPort);
-            this.m_MServer.Start();
+            this.m_LogString = sb.ToString();
+            Logger.Log("Created " + this.m_LogString);
+            this.m_Server = new TcpServer(ClientConnected, IPAddress.Any, localPort);
+            this.m_Server.Start();
         }
 
         internal void CloseAllConnections() {
             // Connections are copied under the lock and closed outside it, because Close calls
             // back into ConnectionClosed, which takes the same lock.
             List<Connection> connectionsClone = new List<Connection>();
-            lock (this.m_MConnections) {
-                Logger.Log("Closing all connections for " + this.m_MLogString);
-                connectionsClone.AddRange(this.m_MConnections);
+            lock (this.m_Connections) {
+                Logger.Log("Closing all connections for " + this.m_LogString);
+                connectionsClone.AddRange(this.m_Connections);
             }
             connectionsClone.ForEach(c => c.Close());
         }
 
         internal void Stop() {
-            Logger.Log("Stop listening: " + this.m_MLogString);
-            this.m_MServer.Stop();
+            Logger.Log("Stop listening: " + this.m_LogString);
+            this.m_Server.Stop();
         }
 
         /// <summary>
@@ -71,11 +71,11 @@ namespace RENDARIO.PortForwarder.Core {
             outgoing.NoDelay = true;
             Logger.Log($"Client connected: {incoming.Client.RemoteEndPoint}");
             Connection conn = new Connection(incoming, outgoing, this);
-            lock (this.m_MConnections) {
-                this.m_MConnections.Add(conn);
+            lock (this.m_Connections) {
+                this.m_Connections.Add(conn);
                 // The count is published under the list lock so updates reach the service in the
                 // same order as list changes.
-                this.m_MPortForwarder.UpdateNrConnections(this.LocalPort, this.m_MConnections.Count);
+                this.m_PortForwarder.UpdateNrConnections(this.LocalPort, this.m_Connections.Count);
             }
 
             // One thread per direction; a 64 KB read buffer per thread means two threads and 128
@@ -118,14 +118,14 @@ namespace RENDARIO.PortForwarder.Core {
         }
 
         internal void ConnectionClosed(Connection con) {
-            lock(this.m_MConnections) {
-                this.m_MConnections.Remove(con);
-                this.m_MPortForwarder.UpdateNrConnections(this.LocalPort, this.m_MConnections.Count);
+            lock(this.m_Connections) {
+                this.m_Connections.Remove(con);
+                this.m_PortForwarder.UpdateNrConnections(this.LocalPort, this.m_Connections.Count);
             }
         }
 
         public override string ToString() {
-            return this.m_MLogString;
+            return this.m_LogString;
         }
     }
 }

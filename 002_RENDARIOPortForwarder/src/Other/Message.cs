@@ -80,14 +80,14 @@ namespace RENDARIO.PortForwarder.Other {
     }
 
     internal class MessageAddRedirect: Message {
-        private readonly int m_MLocalPort;
-        private readonly string m_MDestination;
-        private readonly int m_MDestinationPort;
+        private readonly int m_LocalPort;
+        private readonly string m_Destination;
+        private readonly int m_DestinationPort;
 
         internal MessageAddRedirect(int localPort, string destination, int destinationPort) {
-            this.m_MLocalPort = localPort;
-            this.m_MDestination = destination;
-            this.m_MDestinationPort = destinationPort;
+            this.m_LocalPort = localPort;
+            this.m_Destination = destination;
+            this.m_DestinationPort = destinationPort;
         }
 
         /// <summary>
@@ -103,31 +103,31 @@ namespace RENDARIO.PortForwarder.Other {
 
         internal override void Send(BinaryWriter bw) {
             bw.Write((byte)MessageType.AddRedirect);
-            bw.Write(this.m_MLocalPort);
-            bw.Write(this.m_MDestination);
-            bw.Write(this.m_MDestinationPort);
+            bw.Write(this.m_LocalPort);
+            bw.Write(this.m_Destination);
+            bw.Write(this.m_DestinationPort);
         }
 
         internal override void Handle(Core.PortForwarder portForwarder) {
             // Passes true so the service saves the rule file after a rule added from the window; a
             // duplicate port is rejected inside AddRedirection.
-            portForwarder.AddRedirection(this.m_MLocalPort, this.m_MDestination, this.m_MDestinationPort, true);
+            portForwarder.AddRedirection(this.m_LocalPort, this.m_Destination, this.m_DestinationPort, true);
         }
 
         internal override void Handle(MainForm mainForm) {
-            mainForm.AddRedirection(this.m_MLocalPort, this.m_MDestination, this.m_MDestinationPort);
+            mainForm.AddRedirection(this.m_LocalPort, this.m_Destination, this.m_DestinationPort);
         }
 
         public override string ToString() {
-            return $"MessageAddRedirect [{this.m_MLocalPort} {this.m_MDestination} {this.m_MDestinationPort}]";
+            return $"MessageAddRedirect [{this.m_LocalPort} {this.m_Destination} {this.m_DestinationPort}]";
         }
     }
 
     internal class MessageRemoveRedirect : Message {
-        private readonly int m_MLocalPort;
+        private readonly int m_LocalPort;
 
         internal MessageRemoveRedirect(int localPort) {
-            this.m_MLocalPort = localPort;
+            this.m_LocalPort = localPort;
         }
 
         internal static MessageRemoveRedirect Create(BinaryReader br) {
@@ -137,35 +137,35 @@ namespace RENDARIO.PortForwarder.Other {
 
         internal override void Send(BinaryWriter bw) {
             bw.Write((byte)MessageType.RemoveRedirect);
-            bw.Write(this.m_MLocalPort);
+            bw.Write(this.m_LocalPort);
         }
 
         internal override void Handle(Core.PortForwarder portForwarder) {
             // Saving happens even when the port had no rule, because RemoveRedirection saves
             // regardless.
-            portForwarder.RemoveRedirection(this.m_MLocalPort, true);
+            portForwarder.RemoveRedirection(this.m_LocalPort, true);
         }
 
         internal override void Handle(MainForm mainForm) {
-            mainForm.RemoveRedirection(this.m_MLocalPort);
+            mainForm.RemoveRedirection(this.m_LocalPort);
         }
 
         public override string ToString() {
-            return $"MessageRemoveRedirect [{this.m_MLocalPort}]";
+            return $"MessageRemoveRedirect [{this.m_LocalPort}]";
         }
     }
 
     internal class MessageUpdateRedirect: Message {
-        private readonly int m_MOldLocalPort;
-        private readonly int m_MLocalPort;
-        private readonly string m_MDestination;
-        private readonly int m_MDestinationPort;
+        private readonly int m_OldLocalPort;
+        private readonly int m_LocalPort;
+        private readonly string m_Destination;
+        private readonly int m_DestinationPort;
 
         internal MessageUpdateRedirect(int oldLocalPort, int localPort, string destination, int destinationPort) {
-            this.m_MOldLocalPort = oldLocalPort;
-            this.m_MLocalPort = localPort;
-            this.m_MDestination = destination;
-            this.m_MDestinationPort = destinationPort;
+            this.m_OldLocalPort = oldLocalPort;
+            this.m_LocalPort = localPort;
+            this.m_Destination = destination;
+            this.m_DestinationPort = destinationPort;
         }
 
         /// <summary>
@@ -182,24 +182,24 @@ namespace RENDARIO.PortForwarder.Other {
 
         internal override void Send(BinaryWriter bw) {
             bw.Write((byte)MessageType.UpdateRedirect);
-            bw.Write(this.m_MOldLocalPort);
-            bw.Write(this.m_MLocalPort);
-            bw.Write(this.m_MDestination);
-            bw.Write(this.m_MDestinationPort);
+            bw.Write(this.m_OldLocalPort);
+            bw.Write(this.m_LocalPort);
+            bw.Write(this.m_Destination);
+            bw.Write(this.m_DestinationPort);
         }
 
         internal override void Handle(Core.PortForwarder portForwarder) {
             // Handled as a remove of the old port plus an add of the new one, so live connections
             // on the old port end and the listener restarts even if only the destination changed.
-            portForwarder.UpdateRedirection(this.m_MOldLocalPort, this.m_MLocalPort, this.m_MDestination, this.m_MDestinationPort);
+            portForwarder.UpdateRedirection(this.m_OldLocalPort, this.m_LocalPort, this.m_Destination, this.m_DestinationPort);
         }
 
         internal override void Handle(MainForm mainForm) {
-            mainForm.UpdateRedirection(this.m_MOldLocalPort, this.m_MLocalPort, this.m_MDestination, this.m_MDestinationPort);
+            mainForm.UpdateRedirection(this.m_OldLocalPort, this.m_LocalPort, this.m_Destination, this.m_DestinationPort);
         }
 
         public override string ToString() {
-            return $"MessageUpdateRedirect [{this.m_MOldLocalPort}, {this.m_MLocalPort} {this.m_MDestination} {this.m_MDestinationPort}]";
+            return $"MessageUpdateRedirect [{this.m_OldLocalPort}, {this.m_LocalPort} {this.m_Destination} {this.m_DestinationPort}]";
         }
     }
 
@@ -207,12 +207,12 @@ namespace RENDARIO.PortForwarder.Other {
     /// Sent only from the service to the window whenever a port's live connection count changes.
     /// </summary>
     internal class MessageUpdateNrConnections: Message {
-        private readonly int m_MLocalPort;
-        private readonly int m_MNrConnections;
+        private readonly int m_LocalPort;
+        private readonly int m_NrConnections;
 
         internal MessageUpdateNrConnections(int localPort, int nrConnections) {
-            this.m_MLocalPort = localPort;
-            this.m_MNrConnections = nrConnections;
+            this.m_LocalPort = localPort;
+            this.m_NrConnections = nrConnections;
         }
 
         internal static MessageUpdateNrConnections Create(BinaryReader br) {
@@ -223,8 +223,8 @@ namespace RENDARIO.PortForwarder.Other {
 
         internal override void Send(BinaryWriter bw) {
             bw.Write((byte)MessageType.UpdateNrConnections);
-            bw.Write(this.m_MLocalPort);
-            bw.Write(this.m_MNrConnections);
+            bw.Write(this.m_LocalPort);
+            bw.Write(this.m_NrConnections);
         }
 
         internal override void Handle(Core.PortForwarder portForwarder) {
@@ -232,11 +232,11 @@ namespace RENDARIO.PortForwarder.Other {
         }
 
         internal override void Handle(MainForm mainForm) {
-            mainForm.UpdateNrConnections(this.m_MLocalPort, this.m_MNrConnections);
+            mainForm.UpdateNrConnections(this.m_LocalPort, this.m_NrConnections);
         }
 
         public override string ToString() {
-            return $"MessageUpdateNrConnections [{this.m_MLocalPort} {this.m_MNrConnections}]";
+            return $"MessageUpdateNrConnections [{this.m_LocalPort} {this.m_NrConnections}]";
         }
     }
 
@@ -245,10 +245,10 @@ namespace RENDARIO.PortForwarder.Other {
     /// listener.
     /// </summary>
     internal class MessageCloseAllConnections: Message {
-        private readonly int m_MLocalPort;
+        private readonly int m_LocalPort;
 
         internal MessageCloseAllConnections(int localPort) {
-            this.m_MLocalPort = localPort;
+            this.m_LocalPort = localPort;
         }
 
         internal static MessageCloseAllConnections Create(BinaryReader br) {
@@ -258,11 +258,11 @@ namespace RENDARIO.PortForwarder.Other {
 
         internal override void Send(BinaryWriter bw) {
             bw.Write((byte)MessageType.CloseAllConnections);
-            bw.Write(this.m_MLocalPort);
+            bw.Write(this.m_LocalPort);
         }
 
         internal override void Handle(Core.PortForwarder portForwarder) {
-            portForwarder.CloseAllConnections(this.m_MLocalPort);
+            portForwarder.CloseAllConnections(this.m_LocalPort);
         }
 
         internal override void Handle(MainForm mainForm) {
@@ -270,7 +270,7 @@ namespace RENDARIO.PortForwarder.Other {
         }
 
         public override string ToString() {
-            return $"MessageCloseAllConnections [{this.m_MLocalPort}]";
+            return $"MessageCloseAllConnections [{this.m_LocalPort}]";
         }
     }
 

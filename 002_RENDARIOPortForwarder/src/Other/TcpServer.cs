@@ -9,60 +9,60 @@ namespace RENDARIO.PortForwarder.Other {
     /// client to the callback.
     /// </summary>
     internal class TcpServer {
-        private bool m_MStopRequested;
-        private readonly ManualResetEvent m_MWaitForStopped = new ManualResetEvent(false);
-        private TcpListener m_MListener;
-        private readonly Action<TcpClient> m_MClientConnected;
-        private readonly IPAddress m_MIpAddress;
-        private readonly int m_MPort;
+        private bool m_StopRequested;
+        private readonly ManualResetEvent m_WaitForStopped = new ManualResetEvent(false);
+        private TcpListener m_Listener;
+        private readonly Action<TcpClient> m_ClientConnected;
+        private readonly IPAddress m_IpAddress;
+        private readonly int m_Port;
 
         internal TcpServer(Action<TcpClient> clientConnected, IPAddress ip, int port) {
-            this.m_MClientConnected = clientConnected;
-            this.m_MIpAddress = ip;
-            this.m_MPort = port;
+            this.m_ClientConnected = clientConnected;
+            this.m_IpAddress = ip;
+            this.m_Port = port;
         }
 
         internal void Start() {
             // Background thread so a listener still running does not keep the process alive.
             Thread listenThread = new Thread(this.Listen) {
-                IsBackground = true, Name = "Listening on " + this.m_MPort
+                IsBackground = true, Name = "Listening on " + this.m_Port
             };
             listenThread.Start();
         }
 
         /// <summary>
         /// Blocks until the listen loop exits. Needs Start to have created the listener first:
-        /// m_MListener is assigned on the listen thread, so calling Stop right after Start can find
+        /// m_Listener is assigned on the listen thread, so calling Stop right after Start can find
         /// it null.
         /// </summary>
         internal void Stop() {
-            this.m_MStopRequested = true;
+            this.m_StopRequested = true;
             // Stopping the listener makes the blocked AcceptTcpClient throw, which is how the loop
             // notices the stop flag.
-            this.m_MListener.Stop();
-            this.m_MWaitForStopped.WaitOne();
+            this.m_Listener.Stop();
+            this.m_WaitForStopped.WaitOne();
         }
 
         private void Listen() {
-            this.m_MWaitForStopped.Reset();
+            this.m_WaitForStopped.Reset();
             DateTime lastExceptionTime = DateTime.MinValue;
             string lastExceptionMessage = "";
             Logger.Log("Start listening");
             // The outer loop recreates the listener after any failure, e.g. the port already in
             // use, retrying every 500 ms until stopped.
-            while (!this.m_MStopRequested) {
+            while (!this.m_StopRequested) {
                 try {
-                    this.m_MListener = new TcpListener(this.m_MIpAddress, this.m_MPort);
-                    this.m_MListener.Start();
-                    while (!this.m_MStopRequested) {
-                        TcpClient client = this.m_MListener.AcceptTcpClient();
+                    this.m_Listener = new TcpListener(this.m_IpAddress, this.m_Port);
+                    this.m_Listener.Start();
+                    while (!this.m_StopRequested) {
+                        TcpClient client = this.m_Listener.AcceptTcpClient();
                         client.NoDelay = true;
                         // The callback runs on this thread, so the next accept waits until it
                         // returns; an exception from it restarts the listener.
-                        this.m_MClientConnected(client);
+                        this.m_ClientConnected(client);
                     }
                 } catch (Exception exp) {
-                    if (!this.m_MStopRequested) {
+                    if (!this.m_StopRequested) {
                         // Sometimes the application throws the same exception very fast and in very high volumes, filling the shared drive with log messages.
                         // Prevent this by lowering the frequency of these logged messages.
                         DateTime now = DateTime.Now;
@@ -79,12 +79,12 @@ namespace RENDARIO.PortForwarder.Other {
                     }
                 }
                 finally {
-                    this.m_MListener?.Stop();
+                    this.m_Listener?.Stop();
                 }
             }
             // Released only after the finally stopped the last listener, so Stop returns with the
             // port freed.
-            this.m_MWaitForStopped.Set();
+            this.m_WaitForStopped.Set();
         }
     }
 }

@@ -15,31 +15,31 @@ namespace RENDARIO.PortForwarder.UI {
     /// </summary>
     internal class MainForm : Form {
         private const string NoServiceText = "The Port Forwarder service does not answer. Start the service and open this window again.";
-        private readonly ListView m_MRules = new ListView {
+        private readonly ListView m_Rules = new ListView {
             Name = "rules", Location = new Point(8, 8), Size = new Size(544, 216), View = View.Details,
             FullRowSelect = true, HideSelection = false, MultiSelect = false,
             Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right
         };
-        private readonly TextBox m_MLocalPort = new TextBox { Name = "localPort" };
-        private readonly TextBox m_MDestination = new TextBox { Name = "destination" };
-        private readonly TextBox m_MDestinationPort = new TextBox { Name = "destinationPort" };
-        private TcpClient m_MClient;
-        private BinaryWriter m_MWriter;
-        private bool m_MClosed;
+        private readonly TextBox m_LocalPort = new TextBox { Name = "localPort" };
+        private readonly TextBox m_Destination = new TextBox { Name = "destination" };
+        private readonly TextBox m_DestinationPort = new TextBox { Name = "destinationPort" };
+        private TcpClient m_Client;
+        private BinaryWriter m_Writer;
+        private bool m_Closed;
 
         internal MainForm() {
             this.Text = "Port Forwarder";
             this.Icon = Properties.Resources.PortForwarder;
             this.ClientSize = new Size(560, 320);
-            this.m_MRules.Columns.Add("Local port", 90);
-            this.m_MRules.Columns.Add("Destination", 200);
-            this.m_MRules.Columns.Add("Destination port", 110);
-            this.m_MRules.Columns.Add("Connections", 100);
-            this.m_MRules.SelectedIndexChanged += this.RuleSelected;
-            this.Controls.Add(this.m_MRules);
-            this.AddField("Local port", this.m_MLocalPort, 8, 90);
-            this.AddField("Destination", this.m_MDestination, 106, 200);
-            this.AddField("Destination port", this.m_MDestinationPort, 314, 110);
+            this.m_Rules.Columns.Add("Local port", 90);
+            this.m_Rules.Columns.Add("Destination", 200);
+            this.m_Rules.Columns.Add("Destination port", 110);
+            this.m_Rules.Columns.Add("Connections", 100);
+            this.m_Rules.SelectedIndexChanged += this.RuleSelected;
+            this.Controls.Add(this.m_Rules);
+            this.AddField("Local port", this.m_LocalPort, 8, 90);
+            this.AddField("Destination", this.m_Destination, 106, 200);
+            this.AddField("Destination port", this.m_DestinationPort, 314, 110);
             this.AddButton("add", "Add", 8, 90, this.AddClicked);
             this.AddButton("update", "Update", 106, 90, this.UpdateClicked);
             this.AddButton("remove", "Remove", 204, 90, this.RemoveClicked);
@@ -67,21 +67,21 @@ namespace RENDARIO.PortForwarder.UI {
         protected override void OnShown(EventArgs e) {
             base.OnShown(e);
             try {
-                this.m_MClient = new TcpClient();
-                this.m_MClient.Connect(IPAddress.Loopback, PortForwarderService.ControlPort);
+                this.m_Client = new TcpClient();
+                this.m_Client.Connect(IPAddress.Loopback, PortForwarderService.ControlPort);
             } catch (SocketException exp) {
                 Logger.Log("Cannot reach the service: " + exp.Message);
                 this.ShowMessage(NoServiceText);
                 this.Close();
                 return;
             }
-            this.m_MWriter = new BinaryWriter(this.m_MClient.GetStream());
+            this.m_Writer = new BinaryWriter(this.m_Client.GetStream());
             new Thread(this.Receive) { IsBackground = true, Name = "Messages from the service" }.Start();
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e) {
-            this.m_MClosed = true;
-            this.m_MClient?.Close();
+            this.m_Closed = true;
+            this.m_Client?.Close();
             base.OnFormClosed(e);
         }
 
@@ -91,7 +91,7 @@ namespace RENDARIO.PortForwarder.UI {
         /// </summary>
         private void Receive() {
             try {
-                BinaryReader br = new BinaryReader(this.m_MClient.GetStream());
+                BinaryReader br = new BinaryReader(this.m_Client.GetStream());
                 Message message;
                 while ((message = Message.Receive(br)) != null) {
                     this.Invoke(new Action(() => message.Handle(this)));
@@ -100,7 +100,7 @@ namespace RENDARIO.PortForwarder.UI {
                 // Connection closed
             }
             try {
-                if (!this.m_MClosed) {
+                if (!this.m_Closed) {
                     this.BeginInvoke(new Action(() => {
                         this.ShowMessage(NoServiceText);
                         this.Close();
@@ -120,8 +120,8 @@ namespace RENDARIO.PortForwarder.UI {
 
         private void Send(Message message) {
             try {
-                message.Send(this.m_MWriter);
-                this.m_MWriter.Flush();
+                message.Send(this.m_Writer);
+                this.m_Writer.Flush();
             } catch (Exception exp) {
                 Logger.LogException("Cannot send " + message, exp);
                 this.ShowMessage(NoServiceText);
@@ -129,7 +129,7 @@ namespace RENDARIO.PortForwarder.UI {
         }
 
         private ListViewItem FindRule(int localPort) {
-            foreach (ListViewItem item in this.m_MRules.Items) {
+            foreach (ListViewItem item in this.m_Rules.Items) {
                 if ((int)item.Tag == localPort) {
                     return item;
                 }
@@ -141,11 +141,11 @@ namespace RENDARIO.PortForwarder.UI {
         /// Local port of the selected rule, or null after telling the user to select one.
         /// </summary>
         private int? SelectedPort() {
-            if (this.m_MRules.SelectedItems.Count == 0) {
+            if (this.m_Rules.SelectedItems.Count == 0) {
                 this.ShowMessage("Select a rule first.");
                 return null;
             }
-            return (int)this.m_MRules.SelectedItems[0].Tag;
+            return (int)this.m_Rules.SelectedItems[0].Tag;
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace RENDARIO.PortForwarder.UI {
         /// </summary>
         private bool ReadPorts(out int localPort, out int destinationPort) {
             destinationPort = 0;
-            if (int.TryParse(this.m_MLocalPort.Text.Trim(), out localPort) && int.TryParse(this.m_MDestinationPort.Text.Trim(), out destinationPort)) {
+            if (int.TryParse(this.m_LocalPort.Text.Trim(), out localPort) && int.TryParse(this.m_DestinationPort.Text.Trim(), out destinationPort)) {
                 return true;
             }
             this.ShowMessage("Local port and destination port must be numbers.");
@@ -161,18 +161,18 @@ namespace RENDARIO.PortForwarder.UI {
         }
 
         private void RuleSelected(object sender, EventArgs e) {
-            if (this.m_MRules.SelectedItems.Count > 0) {
-                ListViewItem item = this.m_MRules.SelectedItems[0];
-                this.m_MLocalPort.Text = item.SubItems[0].Text;
-                this.m_MDestination.Text = item.SubItems[1].Text;
-                this.m_MDestinationPort.Text = item.SubItems[2].Text;
+            if (this.m_Rules.SelectedItems.Count > 0) {
+                ListViewItem item = this.m_Rules.SelectedItems[0];
+                this.m_LocalPort.Text = item.SubItems[0].Text;
+                this.m_Destination.Text = item.SubItems[1].Text;
+                this.m_DestinationPort.Text = item.SubItems[2].Text;
             }
         }
 
         private void AddClicked(object sender, EventArgs e) {
             int localPort, destinationPort;
             if (this.ReadPorts(out localPort, out destinationPort)) {
-                this.Send(new MessageAddRedirect(localPort, this.m_MDestination.Text.Trim(), destinationPort));
+                this.Send(new MessageAddRedirect(localPort, this.m_Destination.Text.Trim(), destinationPort));
             }
         }
 
@@ -180,7 +180,7 @@ namespace RENDARIO.PortForwarder.UI {
             int? oldLocalPort = this.SelectedPort();
             int localPort, destinationPort;
             if ((oldLocalPort != null) && this.ReadPorts(out localPort, out destinationPort)) {
-                this.Send(new MessageUpdateRedirect(oldLocalPort.Value, localPort, this.m_MDestination.Text.Trim(), destinationPort));
+                this.Send(new MessageUpdateRedirect(oldLocalPort.Value, localPort, this.m_Destination.Text.Trim(), destinationPort));
             }
         }
 
@@ -205,7 +205,7 @@ namespace RENDARIO.PortForwarder.UI {
             ListViewItem item = this.FindRule(localPort);
             if (item == null) {
                 item = new ListViewItem(new[] { localPort.ToString(), destination, destinationPort.ToString(), "0" }) { Tag = localPort };
-                this.m_MRules.Items.Add(item);
+                this.m_Rules.Items.Add(item);
             } else {
                 item.SubItems[1].Text = destination;
                 item.SubItems[2].Text = destinationPort.ToString();
@@ -215,7 +215,7 @@ namespace RENDARIO.PortForwarder.UI {
         internal void RemoveRedirection(int localPort) {
             ListViewItem item = this.FindRule(localPort);
             if (item != null) {
-                this.m_MRules.Items.Remove(item);
+                this.m_Rules.Items.Remove(item);
             }
         }
 
