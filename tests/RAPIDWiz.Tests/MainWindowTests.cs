@@ -91,7 +91,7 @@ namespace RAPIDWiz.Tests
                 var cases = new[]
                 {
                     Tuple.Create<Func<Form>, string, string>(() => new AuthenticationForm(station.Settings, true), "LnkHelpUserLinkClicked", "NewUser"),
-                    Tuple.Create<Func<Form>, string, string>(() => new AuthenticationForm(station.Settings, true), "lnkHelpLinkClicked", "ForgotPassword"),
+                    Tuple.Create<Func<Form>, string, string>(() => new AuthenticationForm(station.Settings, true), "LnkHelpPasswordLinkClicked", "ForgotPassword"),
                     Tuple.Create<Func<Form>, string, string>(() => new ResultFormTestOK(station.Settings), "LinkLblHelpLinkClicked", "ConnectionTestSuccess")
                 };
                 foreach (var helpCase in cases)

@@ -167,7 +167,7 @@ namespace PrinoVan
             bClose = true;
         }
 
-        private void lnkHelpLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void LnkHelpPasswordLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             if (settings != null)
             {
@@ -199,7 +199,7 @@ namespace PrinoVan
                 }
                 else
                 {
-                    string errmsg = $"No help page is defined for the authentication help!";
+                    string errmsg = "No help page is defined for the authentication help!";
                     MessageBoxEx.Show(this, errmsg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
@@ -235,7 +235,7 @@ namespace PrinoVan
                 }
                 else
                 {
-                    string errmsg = $"No help page is defined for the authentication help!";
+                    string errmsg = "No help page is defined for the authentication help!";
                     MessageBoxEx.Show(this, errmsg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
@@ -363,7 +363,7 @@ namespace PrinoVan
             this.lnkHelpPassword.TabStop = true;
             this.lnkHelpPassword.Text = "Forgot password?";
             this.lnkHelpPassword.VisitedLinkColor = Color.FromArgb(0, 102, 128);
-            this.lnkHelpPassword.LinkClicked += new LinkLabelLinkClickedEventHandler(this.lnkHelpLinkClicked);
+            this.lnkHelpPassword.LinkClicked += new LinkLabelLinkClickedEventHandler(this.LnkHelpPasswordLinkClicked);
             // 
             // lnkHelpUser
             // 

@@ -215,7 +215,7 @@ namespace PrinoVan
                 // The version shown comes from the assembly that holds this class.
                 logLine = string.Format("          RENDARIO RAPID Connection wizard {0}", GetType().Assembly.GetName().Version.ToString());
                 streamWriter.WriteLine(logLine);
-                logLine = string.Format("          Status log and OpenVPN log messages.");
+                logLine = "          Status log and OpenVPN log messages.";
                 streamWriter.WriteLine(logLine);
                 streamWriter.WriteLine("====================================================================================================");
                 streamWriter.WriteLine();
@@ -229,7 +229,7 @@ namespace PrinoVan
                 clipboardLine += logLine;
                 logLine = string.Format("          RENDARIO RAPID Connection wizard {0}\r\n", GetType().Assembly.GetName().Version.ToString());
                 clipboardLine += logLine;
-                logLine = string.Format("          Status log and OpenVPN log messages.\r\n");
+                logLine = "          Status log and OpenVPN log messages.\r\n";
                 clipboardLine += logLine;
                 clipboardLine += "====================================================================================================\r\n";
                 clipboardLine += "\r\n";

@@ -38,7 +38,7 @@ namespace PrinoVan
                 }
                 else
                 {
-                    string msg = string.Format("No help page is defined for the authentication help!");
+                    string msg = "No help page is defined for the authentication help!";
                     MessageBoxEx.Show(this, msg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }

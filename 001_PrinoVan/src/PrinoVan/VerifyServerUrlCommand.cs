@@ -122,7 +122,7 @@ namespace PrinoVan
 
         private void TestResolveRapidServers()
         {
-            bool boFlg = false;
+            bool boResolved = false;
             if (m_Settings.RAPIDServerSettings.RapidServers.Count > 0)
             {
                 FireCommandExecutionMessage(ManagedEnums.MessageType.Information, "Resolving the URLs of the selected RAPID server...");
@@ -133,13 +133,13 @@ namespace PrinoVan
                 {
                     // Only the first server whose URL equals SelectedServerURL is tested. Other
                     // servers in the list keep their URLValid and InternURLValid values untouched.
-                    boFlg = TestResolveServer(rs);
+                    boResolved = TestResolveServer(rs);
                     break;
                 }
             }
             // Also reached when the list is empty or no entry matches, so the same message covers
             // "nothing found" and "nothing resolved".
-            if (!boFlg)
+            if (!boResolved)
             {
                 FireCommandExecutionMessage(ManagedEnums.MessageType.Information, "Unable to resolve the server URLs of the selected server");
             }
@@ -153,7 +153,7 @@ namespace PrinoVan
         private bool TestResolveServer(RPDWizard.Server server)
         {
             bool boSomethingResolved = false;
-            bool boFlg = true;
+            bool boValid = true;
             bool boHasSomethingToResolve = false;
 
             //resolve external url
@@ -196,31 +196,31 @@ namespace PrinoVan
                     }
                     else
                     {
-                        boFlg = false;
+                        boValid = false;
                         FireCommandExecutionMessage(ManagedEnums.MessageType.Information, "This servers extern URL can not be resolved");
                     }
                 }
                 catch (System.Net.Sockets.SocketException)
                 {
-                    boFlg = false;
+                    boValid = false;
                     FireCommandExecutionMessage(ManagedEnums.MessageType.Information, "This servers extern URL can not be resolved");
                 }
                 catch
                 {
-                    boFlg = false;
+                    boValid = false;
                 }
             }
             else
             {
-                boFlg = false;
+                boValid = false;
             }
             // Assigned on every path: false for an empty name, failed lookup or empty address
             // list, and true otherwise.
-            server.URLValid = boFlg;
-            boSomethingResolved |= boFlg;
+            server.URLValid = boValid;
+            boSomethingResolved |= boValid;
 
             //resolve internal url
-            boFlg = true;
+            boValid = true;
             if (server.InternURL.Length > 0)
             {
                 boHasSomethingToResolve = true;
@@ -247,23 +247,23 @@ namespace PrinoVan
                     }
                     else
                     {
-                        boFlg = false;
+                        boValid = false;
                         FireCommandExecutionMessage(ManagedEnums.MessageType.Information, "This servers intern URL can not be resolved");
                     }
                 }
                 catch (System.Net.Sockets.SocketException)
                 {
-                    boFlg = false;
+                    boValid = false;
                     FireCommandExecutionMessage(ManagedEnums.MessageType.Information, "This servers intern URL can not be resolved");
                 }
                 catch
                 {
-                    boFlg = false;
+                    boValid = false;
                 }
             }
             else
             {
-                boFlg = false;
+                boValid = false;
             }
             // The closing separator is written only if at least one section header was written, so
             // a server with both names empty produces no separator lines.
@@ -271,8 +271,8 @@ namespace PrinoVan
             {
                 FireCommandExecutionMessage(ManagedEnums.MessageType.Information, "-----------------------------------");
             }
-            server.InternURLValid = boFlg;
-            boSomethingResolved |= boFlg;
+            server.InternURLValid = boValid;
+            boSomethingResolved |= boValid;
 
             return boSomethingResolved;
         }

@@ -45,11 +45,11 @@ namespace RAPIDWiz.Utils
         {
             if (c.InvokeRequired)
             {
-                c.Invoke(new Action(() => action((T)c)));
+                c.Invoke(new Action(() => action(c)));
                 return;
             }
             
-            action((T)c);
+            action(c);
         }
     }
 }
